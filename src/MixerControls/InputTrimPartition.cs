@@ -1,0 +1,73 @@
+using System.Drawing;
+using System.Drawing.Text;
+using System.Windows.Forms;
+
+namespace MixerControls
+{
+    // Partition which displays the controls of one mixer input.
+    public class InputTrimPartition : CanvasPartition
+    {
+        /// <summary>
+        /// Setting the brush asks for the partition's whole boundary to be redrawn so the new
+        /// background shows at once.
+        /// </summary>
+        public Brush InputBgColor
+        {
+            get { return inputBgColor; }
+            set
+            {
+                inputBgColor = value;
+                RenderRequest(boundary);
+            }
+        }
+
+        public int RightColumnX;
+        public int CurrentSepY;
+
+        Pen sectionPen = new Pen(Color.LightGray, 5);
+        Font sectionTitleFont = new Font("Arial", 36, FontStyle.Bold);
+
+        Font eqLabelFont = new Font("Arial", 30, FontStyle.Bold);
+        Font compLabelFont = new Font("Arial", 24, FontStyle.Bold);
+
+        Brush dkGrayBrush = new SolidBrush(Color.FromArgb(64, 64, 64));
+
+        protected Brush inputBgColor = Brushes.Black;
+
+        /// <summary>
+        /// Pass 0 draws the background and child controls, and pass 1 draws the border, so the
+        /// border lands over everything drawn in pass 0.
+        /// </summary>
+        public override void Render(Graphics gdi, Rectangle clipRect, int pass)
+        {
+            // A partition outside the clip rectangle draws nothing in either pass.
+            if (!(this.boundary.IntersectsWith(clipRect))) // nothing to do
+                return;
+
+            Rectangle dispRect = boundary;
+
+            if (pass == 0)
+            {
+                gdi.FillRectangle(bgColor, dispRect);
+                foreach (MixerControl m in partitionControls)
+                {
+                    m.Render(gdi, clipRect);
+                }
+            }
+
+            if (pass == 1)
+            {
+                // draw a border around each partition so user can see separation
+                sectionPen.Color = Color.LightGray;
+
+                // Shrinking by half the margin on each side keeps the border inside the
+                // partition's own gap, clear of neighbouring partitions.
+                dispRect.Inflate(-(MixerControls.CanvasPartition.PartitionMargin / 2), -(MixerControls.CanvasPartition.PartitionMargin / 2));
+                // The shared border pen's width is reset before each use, so a width set elsewhere
+                // never reaches this border.
+                MixerControls.CanvasPartition.BorderPen.Width = 5;
+                gdi.DrawRectangle(MixerControls.CanvasPartition.BorderPen, dispRect);
+            }            
+        }
+    }
+}
