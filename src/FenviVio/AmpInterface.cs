@@ -5,6 +5,13 @@ using MixerControls;
 
 namespace FenviVio
 {
+  public enum eCommState { Idle, Connect, WaitForStx, WaitForEtx, Close }
+
+  /// <summary>
+  /// Loop test codes as the amplifier reports them in its "looptest" reply.
+  /// </summary>
+  internal enum eLoopTestResult { NO_AMP_CONNECTED = -1, RESET = 0, IN_PROGRESS = 1, PASS = 2, OPEN = 3 }
+
   /// <summary>
   /// Base for the link to the amplifier; subclasses supply the transport and the set/get commands,
   /// and received text is passed to the handler given at construction.

@@ -452,7 +452,7 @@ namespace FenviVio
 				if (parent.ampInterface.GetType() == typeof(Usb) && ampConnection != MainForm.eAmpInterfaces.USB)
 				{
 					parent.ampInterface.Dispose();
-					if (ampConnection == MainForm.eAmpInterfaces.CommPort)
+					if (ampConnection == MainForm.eAmpInterfaces.Serial)
 						parent.ampInterface = new CommPort(parent, new AmpInterface.dRxMessage(parent.RxMessageParser), 115200);
 					else
 						parent.ampInterface = new Network(parent, new AmpInterface.dRxMessage(parent.RxMessageParser));
@@ -461,13 +461,13 @@ namespace FenviVio
 				else if (parent.ampInterface.GetType() == typeof(Network) && ampConnection != MainForm.eAmpInterfaces.Network)
 				{
 					parent.ampInterface.Dispose();
-					if (ampConnection == MainForm.eAmpInterfaces.CommPort)
+					if (ampConnection == MainForm.eAmpInterfaces.Serial)
 						parent.ampInterface = new CommPort(parent, new AmpInterface.dRxMessage(parent.RxMessageParser), 115200);
 					else
 						parent.ampInterface = new Usb(parent, new AmpInterface.dRxMessage(parent.RxMessageParser));
 					MixerControl.MixerAmpInterface = parent.ampInterface;
 				}
-				else if (parent.ampInterface.GetType() == typeof(CommPort) && ampConnection != MainForm.eAmpInterfaces.CommPort)
+				else if (parent.ampInterface.GetType() == typeof(CommPort) && ampConnection != MainForm.eAmpInterfaces.Serial)
 				{
 					parent.ampInterface.Dispose();
 					if (ampConnection == MainForm.eAmpInterfaces.Network)

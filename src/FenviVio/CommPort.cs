@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO.Ports;
 using System.Threading;
-using RWeyUtilities;
+using RWey.Utilities.Extensions;
 
 namespace FenviVio
     {

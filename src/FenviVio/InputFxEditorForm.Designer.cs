@@ -5,7 +5,7 @@ using System.Drawing.Printing;
 using System.Reflection;
 using System.Windows.Forms;
 
-using RWeyUtilities;
+using RWey.Utilities.Extensions;
 using MixerControls;
 
 namespace FenviVio {

@@ -345,8 +345,8 @@ namespace FenviVio
             // The clip rectangle is converted to logical space so the partition renders the
             // invalidated area. Background is drawn before foreground so controls appear over it.
             Rectangle pr = ClientToLogical(pe.ClipRectangle);
-            partition.Render(pe.Graphics, pr, ConsoleControl.MixerControl.RENDER_Z.BACKGROUND);
-            partition.Render(pe.Graphics, pr, ConsoleControl.MixerControl.RENDER_Z.FOREGROUND);
+            partition.Render(pe.Graphics, pr, (int)ePass.Background);
+            partition.Render(pe.Graphics, pr, (int)ePass.Overlay);
         }
 
         private void pbMain_Resize(object sender, EventArgs e)

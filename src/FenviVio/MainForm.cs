@@ -79,6 +79,7 @@ namespace FenviVio
         internal Color LIGHT_RED = Color.FromArgb(255, 60, 60);
 
         public enum eAmpInterfaces { Serial, Network, USB };
+        internal enum eAmpModeIndex { LoopA, LoopB };
         internal AmpInterface ampInterface;
 
         internal static int suppressOutgoingCommMessages = 0;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using SytaRioUtilities;
+using RWey.Utilities.Extensions;
 
 namespace FenviVio
 {

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Reflection;
 using System.Windows.Forms;
-using RWeyUtilities;
+using RWey.Utilities.Extensions;
 using MixerControls;
 
 namespace FenviVio

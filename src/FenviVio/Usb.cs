@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
-using SytaRioUtilities;
+using RWey.Utilities.Extensions;
 
 namespace FenviVio
 {

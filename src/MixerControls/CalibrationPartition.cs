@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
-using RWeyUtilities;
+using RWey.Utilities.Extensions;
 
 namespace MixerControls
     {

@@ -6,6 +6,13 @@ using System.Windows.Forms;
 
 namespace MixerControls
 {
+  public enum eStereoChannel { Left, Right }
+
+  /// <summary>
+  /// Render passes, in the order the canvas draws them.
+  /// </summary>
+  public enum ePass { Background, Overlay }
+
   /// <summary>
   /// A CanvasPartition is an abstract area on the mixing canvas that holds a set of 
   /// mixer controls and passes mouse input on to them

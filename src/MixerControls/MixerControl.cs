@@ -7,16 +7,22 @@ using System.Windows.Forms;
 using RWey.Utilities;
 
 namespace MixerControls {
+  public enum ControlAdjustType {
+    Toggle,
+    Adjust,
+    Vertical,
+    Horizontal,
+    Circular
+  };
+
+  [Flags]
+  public enum eVisEnab : byte { eVE_Visible = 1, eVE_Enabled = 2, eVE_Visible_Enabled = eVE_Visible | eVE_Enabled }
+
   /// <summary>
   /// Base for mixer controls: keeps a clamped integer value, maps it to user text and device values
   /// through replaceable delegates, and requests repaints of its boundary.
   /// </summary>
   public abstract class MixerControl {
-    public enum ControlAdjustType {
-      Toggle,
-      Adjust
-    };
-
     internal string ItemString = "";
     internal ControlAdjustType AdjustType;
     internal int Index;

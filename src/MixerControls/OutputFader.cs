@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using SytaRio.Utilities.Extensions;
+using RWey.Utilities.Extensions;
 
 namespace MixerControls {
 	/// <summary>

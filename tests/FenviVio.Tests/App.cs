@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using FenviVio;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FenviVio.Tests
+{
+    /// <summary>
+    /// The program as Program.Main starts it: a MainForm run by Application.Run on its own UI
+    /// thread, with its settings in a registry under a temporary HOME.
+    /// </summary>
+    public sealed class App : IDisposable
+    {
+        internal MainForm Form;
+        private readonly Thread uiThread;
+
+        public App()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "FenviVio.Tests." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+
+            var shown = new ManualResetEvent(false);
+            uiThread = new Thread(() =>
+            {
+                Form = new MainForm();
+                Form.Shown += (s, e) => shown.Set();
+                Application.Run(Form);
+            });
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.IsBackground = true;
+            uiThread.Start();
+            if (!shown.WaitOne(60000))
+                throw new TimeoutException("MainForm was not shown");
+        }
+
+        internal void Ui(Action action) { Form.Invoke(action); }
+
+        internal T Ui<T>(Func<T> func) { return (T)Form.Invoke(func); }
+
+        /// <summary>
+        /// Polls the condition on the UI thread until it holds or the time runs out.
+        /// </summary>
+        internal bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                if (Ui(condition)) return true;
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            Ui(() => Form.Close());
+            uiThread.Join(10000);
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<App> { }
+}
