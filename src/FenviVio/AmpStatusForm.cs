@@ -23,9 +23,9 @@ namespace FenviVio
             AddFlags("Amp 2", status, AmpInterface.statusAmp2Ready, AmpInterface.statusAmp2Enabled, AmpInterface.statusAmp2Clipping,
                      AmpInterface.statusAmp2Temp100, AmpInterface.statusAmp2Temp125, AmpInterface.statusAmp2Shutdown);
             AddRow("Fan", (status & AmpInterface.statusFanOn) != 0 ? "On" : "Off");
-            AddRow("Amp 1 Temperature", parent.amp1Temperature.ToString());
-            AddRow("Amp 2 Temperature", parent.amp2Temperature.ToString());
-            AddRow("Codec Temperature", parent.ampTemperature.ToString());
+            AddRow("Amp 1 Temperature", Convert.ToString(parent.amp1Temperature));
+            AddRow("Amp 2 Temperature", Convert.ToString(parent.amp2Temperature));
+            AddRow("Codec Temperature", Convert.ToString(parent.ampTemperature));
             AddRow("Loop A Test", ((eLoopTestResult)parent.ampLoopATestResult).ToString());
             AddRow("Loop B Test", ((eLoopTestResult)parent.ampLoopBTestResult).ToString());
         }

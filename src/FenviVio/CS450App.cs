@@ -98,6 +98,44 @@ namespace FenviVio
 
 		internal void Save()
 		{
+			Collect();
+
+			SaveFileDialog dlg = new SaveFileDialog();
+			dlg.FileName = parent.GetFileNameFromPath(parent.AmpStateFilename);
+			DialogResult result = dlg.ShowDialog();
+			if (result == DialogResult.OK)
+			{
+				Stream stream = null;
+
+				try
+				{
+					stream = File.OpenWrite(dlg.FileName);
+					BinaryFormatter bFormatter = new BinaryFormatter();
+					bFormatter.Serialize(stream, this);
+
+					parent.AmpStateFilename = dlg.FileName;
+					parent.Text = String.Format("{0} - {1}", "PLA DL210 Mixer", parent.GetFileNameFromPath(parent.AmpStateFilename));
+				}
+				catch (Exception fe)
+				{
+					MessageBox.Show(fe.Message, "File Save Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				}
+
+				if (stream != null)
+				{
+					stream.Flush();
+					stream.Close();
+					stream.Dispose();
+				}
+			}
+
+		}
+
+		/// <summary>
+		/// Takes the values of the mixer's controls into this state.
+		/// </summary>
+		internal void Collect()
+		{
 			for (int i = 0; i < 7; i++)
 			{
 				for (int j = 0; j < 4; j++)
@@ -137,36 +175,6 @@ namespace FenviVio
 				outputStereoButtons[i] = parent.outputStereoButtons[i].InternalValue;
 
 			mainButtonState = parent.mainModeButtons[0].InternalValue == 1 ? 0 :parent.mainModeButtons[1].InternalValue == 1 ? 1 : 2;
-
-			SaveFileDialog dlg = new SaveFileDialog();
-			dlg.FileName = parent.GetFileNameFromPath(parent.AmpStateFilename);
-			DialogResult result = dlg.ShowDialog();
-			if (result == DialogResult.OK)
-			{
-				Stream stream = null;
-
-				try
-				{
-					stream = File.OpenWrite(dlg.FileName);
-					BinaryFormatter bFormatter = new BinaryFormatter();
-					bFormatter.Serialize(stream, this);
-
-					parent.AmpStateFilename = dlg.FileName;
-					parent.Text = String.Format("{0} - {1}", "PLA DL210 Mixer", parent.GetFileNameFromPath(parent.AmpStateFilename));
-				}
-				catch (Exception fe)
-				{
-					MessageBox.Show(fe.Message, "File Save Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
-				}
-
-				if (stream != null)
-				{
-					stream.Flush();
-					stream.Close();
-					stream.Dispose();
-				}
-			}
-
 		}
 
 		internal void Load(MainForm parent)

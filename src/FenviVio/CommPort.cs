@@ -149,13 +149,14 @@ namespace FenviVio
                     serialPort.DtrEnable = true;
                     serialPort.RtsEnable = true;
                     serialPort.Open();
+                    // Drops bytes received before this point so framing starts clean; done before
+                    // the status label, which waits for the UI thread while the replies come in.
+                    serialPort.DiscardInBuffer();
 
                     parent.SetStatusLabel("stsCommStatus",
                                           portName + "  " + (serialPort.IsOpen ? "Open" : "Closed"),
                                           serialPort.IsOpen ? parent.LIGHT_GREEN : parent.LIGHT_RED);
 
-                    // Drops bytes received before this point so framing starts clean.
-                    serialPort.DiscardInBuffer();
                     State = eCommState.WaitForStx;
                 break;
 

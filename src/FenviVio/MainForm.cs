@@ -2967,7 +2967,13 @@ private void BuildInputVuMeters(int inputCount)
             if (ampInterface.IsOpen)
             {
                 GetAmpVersions();
-                ampInterface.GetCommand("", "all");
+                if (appState.ConnectAction == AppState.eConnectAction.GetMixerState)
+                    ampInterface.GetCommand("", "all");
+                else if (appState.ConnectAction == AppState.eConnectAction.SetMixerState)
+                {
+                    ampState.Collect();
+                    ampState.Load(this);
+                }
 
                 tsbtAmp.BackColor = LIGHT_GREEN;
                 SetStatusLabel("stsTxMessage", string.Empty, Color.Gainsboro);

@@ -50,7 +50,7 @@ namespace AmpStandIn
             Hold("", "loopcur", "15,0,14,0");
             // Levels in tenths of a dB.
             Hold("1234567", "ivol", "-100");
-            Hold("1234", "ovol", "-60");
+            Hold("1234", "ovol", "-90");
             for (int i = 1; i <= 7; i++)
                 Hold("1234", "oivol" + i.ToString("X"), "-200");
             Hold("1234567", "imute", "0");

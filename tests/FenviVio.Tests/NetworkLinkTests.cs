@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace FenviVio.Tests
+{
+    [Collection("App")]
+    public class NetworkLinkTests
+    {
+        private readonly App app;
+
+        public NetworkLinkTests(App app) { this.app = app; }
+
+        /// <summary>
+        /// Runs the Settings dialog as the toolbar does, sets the link to Network at the listener with
+        /// the given connect action, and presses OK; OK stores the settings, switches the link and
+        /// connects.
+        /// </summary>
+        private void ConnectThroughSettings(AmpListener amp, AppState.eConnectAction action)
+        {
+            app.Form.BeginInvoke(new Action(() => app.Form.appState.Settings()));
+            Assert.True(app.WaitFor(() => Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+            app.Ui(() =>
+            {
+                ControlPropertiesForm dialog = Application.OpenForms.OfType<ControlPropertiesForm>().First();
+                var settings = (AppState)dialog.propertyGrid.SelectedObject;
+                settings.AmpConnection = MainForm.eAmpInterfaces.Network;
+                settings.IPAddress = "127.0.0.1";
+                settings.NetworkPort = amp.Port;
+                settings.ConnectAction = action;
+                dialog.DialogResult = DialogResult.OK;
+            });
+            Assert.True(app.WaitFor(() => app.Form.ampInterface is Network && app.Form.ampInterface.IsOpen && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+        }
+
+        private void Disconnect(AmpListener amp)
+        {
+            app.Ui(() => app.Form.tsbtAmp.PerformClick());
+            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen));
+            Assert.True(app.WaitFor(() => !amp.Connected));
+        }
+
+        [Fact]
+        public void NetworkLinkConnectsSendsAndReceivesThenDisconnects()
+        {
+            using (var amp = new AmpListener())
+            {
+                ConnectThroughSettings(amp, AppState.eConnectAction.GetMixerState);
+                Assert.Equal(amp.Port, (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\LordeTec\DigiLoop", "NetworkPort", 0));
+                Assert.True(amp.WaitForFrame("=gverboot!") && amp.WaitForFrame("=gall!") && amp.WaitForFrame("=gnetasgip!"), string.Join(" ", amp.Frames));
+                Assert.True(app.WaitFor(() => app.Form.stsCommStatus.Text == "127.0.0.1:" + amp.Port + "  Open"), app.Ui(() => app.Form.stsCommStatus.Text));
+
+                amp.Send("=s1@ivol:-250!=svercpu:01005!");
+                Assert.True(app.WaitFor(() => app.Form.inputFaders[0].DeviceValue == -250), "reply");
+
+                app.Ui(() => app.Form.outputFaders[2].InternalValue = 500);
+                Assert.True(amp.WaitForFrame("=s3@ovol:-120!"), string.Join(" ", amp.Frames));
+
+                Assert.True(amp.WaitForFrame("=g1@looptest!") && amp.WaitForFrame("=gstaamp!"), "status poll");
+                Disconnect(amp);
+            }
+        }
+
+        [Theory]
+        [InlineData((int)AppState.eConnectAction.SetMixerState)]
+        [InlineData((int)AppState.eConnectAction.None)]
+        public void ConnectActionDecidesWhatIsSentOnConnect(int connectAction)
+        {
+            var action = (AppState.eConnectAction)connectAction;
+            using (var amp = new AmpListener())
+            {
+                ConnectThroughSettings(amp, action);
+                Assert.True(amp.WaitForFrame("=gverdsp2!"));
+                bool pushed = amp.WaitFor(f => f.Any(x => x.StartsWith("=s1@ivol:")), 2000);
+                Assert.Equal(action == AppState.eConnectAction.SetMixerState, pushed);
+                Assert.DoesNotContain("=gall!", amp.Frames);
+                Disconnect(amp);
+            }
+        }
+    }
+}
