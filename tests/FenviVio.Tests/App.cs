@@ -27,6 +27,7 @@ namespace FenviVio.Tests
             var shown = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
+                Application.ThreadException += (s, e) => Console.Error.WriteLine("UI thread: " + e.Exception);
                 Form = new MainForm();
                 Form.Shown += (s, e) => shown.Set();
                 Application.Run(Form);

@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -7,11 +10,11 @@ using Xunit;
 namespace FenviVio.Tests
 {
     [Collection("App")]
-    public class NetworkLinkTests
+    public class LinkTests
     {
         private readonly App app;
 
-        public NetworkLinkTests(App app) { this.app = app; }
+        public LinkTests(App app) { this.app = app; }
 
         /// <summary>
         /// Runs the Settings dialog as the toolbar does, sets the link to Network at the listener with
@@ -20,26 +23,35 @@ namespace FenviVio.Tests
         /// </summary>
         private void ConnectThroughSettings(AmpListener amp, AppState.eConnectAction action)
         {
+            ConnectThroughSettings(settings =>
+            {
+                settings.AmpConnection = MainForm.eAmpInterfaces.Network;
+                settings.IPAddress = "127.0.0.1";
+                settings.NetworkPort = amp.Port;
+                settings.ConnectAction = action;
+            });
+        }
+
+        private void ConnectThroughSettings(Action<AppState> change)
+        {
             app.Form.BeginInvoke(new Action(() => app.Form.appState.Settings()));
             Assert.True(app.WaitFor(() => Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
             app.Ui(() =>
             {
                 ControlPropertiesForm dialog = Application.OpenForms.OfType<ControlPropertiesForm>().First();
-                var settings = (AppState)dialog.propertyGrid.SelectedObject;
-                settings.AmpConnection = MainForm.eAmpInterfaces.Network;
-                settings.IPAddress = "127.0.0.1";
-                settings.NetworkPort = amp.Port;
-                settings.ConnectAction = action;
+                change((AppState)dialog.propertyGrid.SelectedObject);
                 dialog.DialogResult = DialogResult.OK;
             });
-            Assert.True(app.WaitFor(() => app.Form.ampInterface is Network && app.Form.ampInterface.IsOpen && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+            // The link's own thread shows "Open" when its connect step ends.
+            Assert.True(app.WaitFor(() => app.Form.ampInterface.IsOpen && app.Form.stsCommStatus.Text.EndsWith("  Open")
+                                          && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
         }
 
         private void Disconnect(AmpListener amp)
         {
             app.Ui(() => app.Form.tsbtAmp.PerformClick());
-            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen));
-            Assert.True(app.WaitFor(() => !amp.Connected));
+            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen), "still open");
+            Assert.True(app.WaitFor(() => !amp.Connected), "listener still connected");
         }
 
         [Fact]
@@ -48,6 +60,7 @@ namespace FenviVio.Tests
             using (var amp = new AmpListener())
             {
                 ConnectThroughSettings(amp, AppState.eConnectAction.GetMixerState);
+                Assert.IsType<Network>(app.Form.ampInterface);
                 Assert.Equal(amp.Port, (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\LordeTec\DigiLoop", "NetworkPort", 0));
                 Assert.True(amp.WaitForFrame("=gverboot!") && amp.WaitForFrame("=gall!") && amp.WaitForFrame("=gnetasgip!"), string.Join(" ", amp.Frames));
                 Assert.True(app.WaitFor(() => app.Form.stsCommStatus.Text == "127.0.0.1:" + amp.Port + "  Open"), app.Ui(() => app.Form.stsCommStatus.Text));
@@ -77,6 +90,32 @@ namespace FenviVio.Tests
                 Assert.Equal(action == AppState.eConnectAction.SetMixerState, pushed);
                 Assert.DoesNotContain("=gall!", amp.Frames);
                 Disconnect(amp);
+            }
+        }
+
+        [Fact]
+        public void SerialLinkConnectsThroughAPseudoTerminalAndReceives()
+        {
+            string tty = Path.Combine(Path.GetTempPath(), "FenviVio.Tests.tty" + Guid.NewGuid().ToString("N"));
+            using (var amp = new AmpListener())
+            using (Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + tty + " tcp:127.0.0.1:" + amp.Port) { UseShellExecute = false }))
+            {
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(tty), 5000));
+                ConnectThroughSettings(settings =>
+                {
+                    settings.AmpConnection = MainForm.eAmpInterfaces.Serial;
+                    settings.CommPort = tty;
+                    settings.ConnectAction = AppState.eConnectAction.GetMixerState;
+                });
+                Assert.IsType<CommPort>(app.Form.ampInterface);
+                Assert.True(amp.WaitForFrame("=gall!"));
+                Assert.True(app.WaitFor(() => app.Form.stsCommStatus.Text == tty + "  Open"));
+                amp.Send("=s2@imute:1!");
+                Assert.True(app.WaitFor(() => app.Form.inputMuteButtons[1].InternalValue == 1));
+
+                app.Ui(() => app.Form.tsbtAmp.PerformClick());
+                Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen));
+                socat.Kill();
             }
         }
     }
