@@ -779,7 +779,7 @@ namespace FenviVio
                 hidDataHandle = Api.SetupDiGetClassDevs(ref Guid, null, System.IntPtr.Zero,
                         Api.DIGCF_PRESENT | Api.DIGCF_INTERFACEDEVICE);
 
-                if (hidDataHandle.ToInt32() == Api.INVALID_HANDLE_VALUE)
+                if (hidDataHandle.ToInt64() == Api.INVALID_HANDLE_VALUE)
                 {
                     throw new UsbException(String.Format("{0} API (SetupDiGetClassDevs) Last Error: {1}",
                         MethodInfo.GetCurrentMethod(),
@@ -851,7 +851,7 @@ namespace FenviVio
                     //
                     // Step 10) offset the allocated unmanaged memory to get the path of our device set
 
-                    IntPtr pointerToDevicePath = new IntPtr(deviceHardwareDetails.ToInt32() + 4);
+                    IntPtr pointerToDevicePath = new IntPtr(deviceHardwareDetails.ToInt64() + 4);
 
                     //
                     // Step 11) add the path of our device to the output parameter collection

@@ -77,7 +77,10 @@ int SetupDiDestroyDeviceInfoList(void *set)
     return TRUE;
 }
 
-/* The handle is the socket itself, so Mono's own close of the handle ends the connection. */
+/* The handle is the socket itself. Mono closes neither it nor calls CloseHandle when the program
+ * disposes the handle, so opening the one device again closes the connection it had before. */
+static int device_fd = -1;
+
 intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *security, uint32_t disposition, uint32_t flags, void *template_file)
 {
     const char *port = getenv("AMP_STANDIN_PORT");
@@ -103,6 +106,9 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
         return -1;
     }
     setsockopt(fd, IPPROTO_TCP, TCP_NODELAY, &one, sizeof one);
+    if (device_fd >= 0)
+        close(device_fd);
+    device_fd = fd;
     return fd;
 }
 

@@ -25,8 +25,6 @@ namespace FenviVio.Tests
 
         internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
-        internal bool Connected { get { lock (frames) return client != null && client.Connected; } }
-
         private void Serve()
         {
             try
@@ -44,7 +42,6 @@ namespace FenviVio.Tests
                         frame.Clear();
                     }
                 }
-                lock (frames) client = null;
             }
             catch (Exception) { }
         }

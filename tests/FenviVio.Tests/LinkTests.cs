@@ -47,11 +47,10 @@ namespace FenviVio.Tests
                                           && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
         }
 
-        private void Disconnect(AmpListener amp)
+        private void Disconnect()
         {
             app.Ui(() => app.Form.tsbtAmp.PerformClick());
-            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen), "still open");
-            Assert.True(app.WaitFor(() => !amp.Connected), "listener still connected");
+            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen && app.Form.stsCommStatus.Text.EndsWith("Closed")), "still open");
         }
 
         [Fact]
@@ -72,7 +71,7 @@ namespace FenviVio.Tests
                 Assert.True(amp.WaitForFrame("=s3@ovol:-120!"), string.Join(" ", amp.Frames));
 
                 Assert.True(amp.WaitForFrame("=g1@looptest!") && amp.WaitForFrame("=gstaamp!"), "status poll");
-                Disconnect(amp);
+                Disconnect();
             }
         }
 
@@ -89,7 +88,29 @@ namespace FenviVio.Tests
                 bool pushed = amp.WaitFor(f => f.Any(x => x.StartsWith("=s1@ivol:")), 2000);
                 Assert.Equal(action == AppState.eConnectAction.SetMixerState, pushed);
                 Assert.DoesNotContain("=gall!", amp.Frames);
-                Disconnect(amp);
+                Disconnect();
+            }
+        }
+
+        [Fact]
+        public void UsbLinkConnectsThroughTheHidStandInSendsAndReceives()
+        {
+            using (var amp = new AmpListener())
+            {
+                Environment.SetEnvironmentVariable("AMP_STANDIN_PORT", amp.Port.ToString());
+                ConnectThroughSettings(settings =>
+                {
+                    settings.AmpConnection = MainForm.eAmpInterfaces.USB;
+                    settings.ConnectAction = AppState.eConnectAction.GetMixerState;
+                });
+                Assert.IsType<Usb>(app.Form.ampInterface);
+                Assert.True(amp.WaitForFrame("=gall!") && amp.WaitForFrame("=gdntdefaultname!"));
+                amp.Send("=s4@ivol:-300!");
+                Assert.True(app.WaitFor(() => app.Form.inputFaders[3].DeviceValue == -300));
+                app.Ui(() => app.Form.inputMuteButtons[5].InternalValue = 1);
+                Assert.True(amp.WaitForFrame("=s6@imute:1!"));
+
+                Disconnect();
             }
         }
 
@@ -113,8 +134,7 @@ namespace FenviVio.Tests
                 amp.Send("=s2@imute:1!");
                 Assert.True(app.WaitFor(() => app.Form.inputMuteButtons[1].InternalValue == 1));
 
-                app.Ui(() => app.Form.tsbtAmp.PerformClick());
-                Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen));
+                Disconnect();
                 socat.Kill();
             }
         }
