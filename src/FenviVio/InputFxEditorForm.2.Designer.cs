@@ -128,6 +128,7 @@ namespace FenviVio {
             this.cmiCopy.Size = new System.Drawing.Size(144, 22);
             this.cmiCopy.Text = "Copy";
             this.cmiCopy.ToolTipText = "Copy these FX settings";
+            this.cmiCopy.Click += new System.EventHandler(this.cmiCopy_Click);
             // 
             // cmiPaste
             // 
@@ -137,6 +138,7 @@ namespace FenviVio {
             this.cmiPaste.Size = new System.Drawing.Size(144, 22);
             this.cmiPaste.Text = "Paste";
             this.cmiPaste.ToolTipText = "Paste last copied FX settings";
+            this.cmiPaste.Click += new System.EventHandler(this.cmiPaste_Click);
             // 
             // InputFxEditorForm
             // 

@@ -579,9 +579,18 @@ namespace FenviVio {
         }
 
         private void cmiCopy_Click(object sender, EventArgs e) {
+            // A sender that is not a control saves to the copy buffer.
+            SaveControlValues(sender, null);
+            parent.fxCopyBuffType = MainForm.eFxCopyBuffType.Input;
+            cmiPaste.Enabled = true;
         }
 
         private void cmiPaste_Click(object sender, EventArgs e) {
+            // Loading from the buffer suppresses outgoing messages; lifting that here sends each
+            // changed value as a manual change would.
+            MainForm.suppressOutgoingCommMessages--;
+            LoadControlValues(sender, null);
+            MainForm.suppressOutgoingCommMessages++;
         }
 
     }

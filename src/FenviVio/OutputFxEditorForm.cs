@@ -1105,10 +1105,19 @@ namespace FenviVio
 
         private void cmiCopy_Click(object sender, EventArgs e)
         {
+            // A sender that is not a control saves to the copy buffer.
+            SaveControlValues(sender, null);
+            parent.fxCopyBuffType = MainForm.eFxCopyBuffType.Output;
+            this.cmiPaste.Enabled = true;
         }
 
         private void cmiPaste_Click(object sender, EventArgs e)
         {
+            // Loading from the buffer suppresses outgoing messages; lifting that here sends each
+            // changed value as a manual change would.
+            MainForm.suppressOutgoingCommMessages--;
+            LoadControlValues(sender, null);
+            MainForm.suppressOutgoingCommMessages++;
         }
 
         protected override void Dispose(bool disposing)
@@ -1199,6 +1208,7 @@ namespace FenviVio
             this.cmiCopy.Size = new Size(144, 22);
             this.cmiCopy.Text = "Copy";
             this.cmiCopy.ToolTipText = "Copy these FX settings";
+            this.cmiCopy.Click += new EventHandler(this.cmiCopy_Click);
             // 
             // cmiPaste
             // 
@@ -1208,6 +1218,7 @@ namespace FenviVio
             this.cmiPaste.Size = new Size(144, 22);
             this.cmiPaste.Text = "Paste";
             this.cmiPaste.ToolTipText = "Paste last copied FX settings";
+            this.cmiPaste.Click += new EventHandler(this.cmiPaste_Click);
             // 
             // OutputFxEditorForm
             // 

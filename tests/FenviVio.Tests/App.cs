@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using FenviVio;
@@ -55,6 +56,43 @@ namespace FenviVio.Tests
                 Thread.Sleep(50);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Runs the Settings dialog as the toolbar does, sets the link to Network at the listener with
+        /// the given connect action, and presses OK; OK stores the settings, switches the link and
+        /// connects.
+        /// </summary>
+        internal void ConnectThroughSettings(AmpListener amp, AppState.eConnectAction action)
+        {
+            ConnectThroughSettings(settings =>
+            {
+                settings.AmpConnection = MainForm.eAmpInterfaces.Network;
+                settings.IPAddress = "127.0.0.1";
+                settings.NetworkPort = amp.Port;
+                settings.ConnectAction = action;
+            });
+        }
+
+        internal void ConnectThroughSettings(Action<AppState> change)
+        {
+            Form.BeginInvoke(new Action(() => Form.appState.Settings()));
+            Assert.True(WaitFor(() => Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+            Ui(() =>
+            {
+                ControlPropertiesForm dialog = Application.OpenForms.OfType<ControlPropertiesForm>().First();
+                change((AppState)dialog.propertyGrid.SelectedObject);
+                dialog.DialogResult = DialogResult.OK;
+            });
+            // The link's own thread shows "Open" when its connect step ends.
+            Assert.True(WaitFor(() => Form.ampInterface.IsOpen && Form.stsCommStatus.Text.EndsWith("  Open")
+                                          && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+        }
+
+        internal void Disconnect()
+        {
+            Ui(() => Form.tsbtAmp.PerformClick());
+            Assert.True(WaitFor(() => !Form.ampInterface.IsOpen && Form.stsCommStatus.Text.EndsWith("Closed")), "still open");
         }
 
         public void Dispose()

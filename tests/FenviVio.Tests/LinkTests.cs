@@ -16,49 +16,12 @@ namespace FenviVio.Tests
 
         public LinkTests(App app) { this.app = app; }
 
-        /// <summary>
-        /// Runs the Settings dialog as the toolbar does, sets the link to Network at the listener with
-        /// the given connect action, and presses OK; OK stores the settings, switches the link and
-        /// connects.
-        /// </summary>
-        private void ConnectThroughSettings(AmpListener amp, AppState.eConnectAction action)
-        {
-            ConnectThroughSettings(settings =>
-            {
-                settings.AmpConnection = MainForm.eAmpInterfaces.Network;
-                settings.IPAddress = "127.0.0.1";
-                settings.NetworkPort = amp.Port;
-                settings.ConnectAction = action;
-            });
-        }
-
-        private void ConnectThroughSettings(Action<AppState> change)
-        {
-            app.Form.BeginInvoke(new Action(() => app.Form.appState.Settings()));
-            Assert.True(app.WaitFor(() => Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
-            app.Ui(() =>
-            {
-                ControlPropertiesForm dialog = Application.OpenForms.OfType<ControlPropertiesForm>().First();
-                change((AppState)dialog.propertyGrid.SelectedObject);
-                dialog.DialogResult = DialogResult.OK;
-            });
-            // The link's own thread shows "Open" when its connect step ends.
-            Assert.True(app.WaitFor(() => app.Form.ampInterface.IsOpen && app.Form.stsCommStatus.Text.EndsWith("  Open")
-                                          && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
-        }
-
-        private void Disconnect()
-        {
-            app.Ui(() => app.Form.tsbtAmp.PerformClick());
-            Assert.True(app.WaitFor(() => !app.Form.ampInterface.IsOpen && app.Form.stsCommStatus.Text.EndsWith("Closed")), "still open");
-        }
-
         [Fact]
         public void NetworkLinkConnectsSendsAndReceivesThenDisconnects()
         {
             using (var amp = new AmpListener())
             {
-                ConnectThroughSettings(amp, AppState.eConnectAction.GetMixerState);
+                app.ConnectThroughSettings(amp, AppState.eConnectAction.GetMixerState);
                 Assert.IsType<Network>(app.Form.ampInterface);
                 Assert.Equal(amp.Port, (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\LordeTec\DigiLoop", "NetworkPort", 0));
                 Assert.True(amp.WaitForFrame("=gverboot!") && amp.WaitForFrame("=gall!") && amp.WaitForFrame("=gnetasgip!"), string.Join(" ", amp.Frames));
@@ -71,7 +34,7 @@ namespace FenviVio.Tests
                 Assert.True(amp.WaitForFrame("=s3@ovol:-120!"), string.Join(" ", amp.Frames));
 
                 Assert.True(amp.WaitForFrame("=g1@looptest!") && amp.WaitForFrame("=gstaamp!"), "status poll");
-                Disconnect();
+                app.Disconnect();
             }
         }
 
@@ -83,12 +46,12 @@ namespace FenviVio.Tests
             var action = (AppState.eConnectAction)connectAction;
             using (var amp = new AmpListener())
             {
-                ConnectThroughSettings(amp, action);
+                app.ConnectThroughSettings(amp, action);
                 Assert.True(amp.WaitForFrame("=gverdsp2!"));
                 bool pushed = amp.WaitFor(f => f.Any(x => x.StartsWith("=s1@ivol:")), 2000);
                 Assert.Equal(action == AppState.eConnectAction.SetMixerState, pushed);
                 Assert.DoesNotContain("=gall!", amp.Frames);
-                Disconnect();
+                app.Disconnect();
             }
         }
 
@@ -98,7 +61,7 @@ namespace FenviVio.Tests
             using (var amp = new AmpListener())
             {
                 Environment.SetEnvironmentVariable("AMP_STANDIN_PORT", amp.Port.ToString());
-                ConnectThroughSettings(settings =>
+                app.ConnectThroughSettings(settings =>
                 {
                     settings.AmpConnection = MainForm.eAmpInterfaces.USB;
                     settings.ConnectAction = AppState.eConnectAction.GetMixerState;
@@ -110,7 +73,7 @@ namespace FenviVio.Tests
                 app.Ui(() => app.Form.inputMuteButtons[5].InternalValue = 1);
                 Assert.True(amp.WaitForFrame("=s6@imute:1!"));
 
-                Disconnect();
+                app.Disconnect();
             }
         }
 
@@ -122,7 +85,7 @@ namespace FenviVio.Tests
             using (Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + tty + " tcp:127.0.0.1:" + amp.Port) { UseShellExecute = false }))
             {
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(tty), 5000));
-                ConnectThroughSettings(settings =>
+                app.ConnectThroughSettings(settings =>
                 {
                     settings.AmpConnection = MainForm.eAmpInterfaces.Serial;
                     settings.CommPort = tty;
@@ -134,7 +97,7 @@ namespace FenviVio.Tests
                 amp.Send("=s2@imute:1!");
                 Assert.True(app.WaitFor(() => app.Form.inputMuteButtons[1].InternalValue == 1));
 
-                Disconnect();
+                app.Disconnect();
                 socat.Kill();
             }
         }
