@@ -2410,6 +2410,9 @@ private void BuildInputVuMeters(int inputCount)
             stereoColBottom.Size = new Size((columnWidth - COLUMN_MARGIN) * inputCount + outputColumnWidth, COLUMN_MARGIN + COLUMN_MARGIN);
             stereoColBottom.ColumnCount = inputCount;
             stereoColBottom.ColumnWidth = columnWidth;
+            // Each stereo button sits under the divider between its pair of input columns.
+            for (int i = 0; i < inputStereoButtons.Length; i++)
+                stereoColBottom.AddControl(inputStereoButtons[i], (2 * i + 1) * (columnWidth - COLUMN_MARGIN) + COLUMN_MARGIN / 2, BottomPartition.ControlHeight / 2);
             stereoColBottom.Visible = true;
             AddCanvasPartition(stereoColBottom);
 
@@ -2420,6 +2423,9 @@ private void BuildInputVuMeters(int inputCount)
             stereoColSide.Size = new Size(100, columnHeight + 60 + 20 - 1);
             stereoColSide.ColumnCount = outputCount;
             stereoColSide.ColumnWidth = (inputKnobBmp.Height + 120);
+            // Each stereo button sits beside the line between its pair of output rows.
+            for (int i = 0; i < outputStereoButtons.Length; i++)
+                stereoColSide.AddControl(outputStereoButtons[i], COLUMN_MARGIN / 2 + SidePartition.ControlWidth / 2, COLUMN_MARGIN / 2 + (2 * i + 1) * stereoColSide.ColumnWidth);
             stereoColSide.Visible = true;
             AddCanvasPartition(stereoColSide);
         }
@@ -3376,6 +3382,9 @@ private void BuildInputVuMeters(int inputCount)
 
         private void pbMain_MouseDoubleClick(object sender, MouseEventArgs e)
         {
+            // Where the double click comes with the second press, the release goes to the dialog
+            // opened below; it ends the adjustment that press began here instead.
+            pbMain_MouseUp(sender, e);
             Point logical = ClientToLogical(e.Location);
 
             if (stsControlName.Text == "")

@@ -7,9 +7,13 @@ using System.Windows.Forms;
 using RWey.Utilities;
 
 namespace MixerControls {
+  /// <summary>
+  /// Adjust, the default, leaves the value to the control's own dragging; Toggle steps it on each
+  /// click.
+  /// </summary>
   public enum ControlAdjustType {
-    Toggle,
     Adjust,
+    Toggle,
     Vertical,
     Horizontal,
     Circular

@@ -20,19 +20,24 @@ namespace FenviVio.Tests
             return (ToolStripMenuItem)editor.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
         }
 
+        private IAsyncResult shown;
+
         /// <summary>
         /// Runs the handler that shows a modal window, as a click does, and waits until it shows.
         /// </summary>
         private void Open(Action handler, Form window)
         {
-            app.Form.BeginInvoke(handler);
-            Assert.True(app.WaitFor(() => window.Visible));
+            shown = app.Form.BeginInvoke(handler);
+            Assert.True(app.WaitFor(() => window.Visible), window.Name + " shown");
         }
 
+        /// <summary>
+        /// Closes the window and waits until the handler that showed it has returned.
+        /// </summary>
         private void Close(Form window)
         {
             app.Ui(() => window.Close());
-            Assert.True(app.WaitFor(() => !window.Visible));
+            Assert.True(app.WaitFor(() => shown.IsCompleted), window.Name + " closed");
         }
 
         [Theory]
@@ -81,7 +86,7 @@ namespace FenviVio.Tests
         private void ClickAndAnswerFileDialog(string button, string title, string initialName, string path)
         {
             var toolbarButton = (ToolStripButton)typeof(MainForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Form);
-            app.Form.BeginInvoke(new Action(() => toolbarButton.PerformClick()));
+            IAsyncResult click = app.Form.BeginInvoke(new Action(() => toolbarButton.PerformClick()));
             Func<Form> dialog = () => Application.OpenForms.Cast<Form>().FirstOrDefault(d => d.Text == title);
             Assert.True(app.WaitFor(() => dialog() != null), title);
             app.Ui(() =>
@@ -89,7 +94,7 @@ namespace FenviVio.Tests
                 dialog().Controls.OfType<ComboBox>().First(c => c.Text == initialName).Text = path;
                 dialog().Controls.OfType<Button>().First(b => b.Text == (title == "Open" ? "Open" : "Save")).PerformClick();
             });
-            Assert.True(app.WaitFor(() => dialog() == null));
+            Assert.True(app.WaitFor(() => click.IsCompleted));
         }
 
         [Fact]

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using MixerControls;
 using Xunit;
 
@@ -67,6 +70,90 @@ namespace FenviVio.Tests
             app.Form.RxMessageParser("s3@ivol:-120");
             Assert.True(app.WaitFor(() => app.Form.inputFaders[2].DeviceValue == -120));
             Assert.Equal("-12.0", app.Ui(() => app.Form.inputFaders[2].UserValue));
+        }
+    
+
+        /// <summary>
+        /// Sends a mouse event to the canvas's own handler at a point of the drawing.
+        /// </summary>
+        private void Mouse(string handler, MixerControl control, int dy = 0, int clicks = 1, int dx = 0)
+        {
+            MainForm f = app.Form;
+            Point logical = control.Boundary.Location + new Size(control.Size.Width / 2 + dx, control.Size.Height / 2 + dy);
+            var client = (Point)typeof(MainForm).GetMethod("LogicalToClient", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Point) }, null).Invoke(f, new object[] { logical });
+            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(f, new object[] { f.pbMain, new MouseEventArgs(MouseButtons.Left, clicks, client.X, client.Y, 0) });
+        }
+
+        [Fact]
+        public void MouseDragsAFaderAndSendsItsValueAClickAloneLeavesItAndTheStereoButtonLinksAPair()
+        {
+            MainForm f = app.Form;
+            app.Ui(() =>
+            {
+                f.inputFaders[0].InternalValue = 500;
+                f.inputFaders[1].InternalValue = 200;
+                Mouse("pbMain_MouseMove", f.inputFaders[0]);
+                Mouse("pbMain_MouseDown", f.inputFaders[0]);
+                Mouse("pbMain_MouseUp", f.inputFaders[0]);
+                Assert.Equal(500, f.inputFaders[0].InternalValue);
+
+                Mouse("pbMain_MouseMove", f.inputStereoButtons[0]);
+                Mouse("pbMain_MouseDown", f.inputStereoButtons[0]);
+                Mouse("pbMain_MouseUp", f.inputStereoButtons[0]);
+                Assert.Equal(1, f.inputStereoButtons[0].InternalValue);
+
+                Mouse("pbMain_MouseMove", f.inputFaders[0]);
+                Mouse("pbMain_MouseDown", f.inputFaders[0]);
+                Mouse("pbMain_MouseMove", f.inputFaders[0], -100);
+                Mouse("pbMain_MouseUp", f.inputFaders[0], -100);
+                Assert.True(f.inputFaders[0].InternalValue > 200);
+                Assert.Equal(f.inputFaders[0].InternalValue, f.inputFaders[1].InternalValue);
+                Assert.Equal("=s2@ivol:" + f.inputFaders[1].DeviceValue + "!", f.stsTxMessage.Text);
+
+                Mouse("pbMain_MouseMove", f.inputStereoButtons[0]);
+                Mouse("pbMain_MouseDown", f.inputStereoButtons[0]);
+                Mouse("pbMain_MouseUp", f.inputStereoButtons[0]);
+            });
+        }
+
+        [Fact]
+        public void DoubleClickedValueEntrySetsTheValueAndABadOneIsRefused()
+        {
+            MainForm f = app.Form;
+            Func<Form> entry = () => Application.OpenForms.OfType<ValueEntryForm>().FirstOrDefault();
+            app.Ui(() => f.outputFaders[3].InternalValue = 100);
+            app.Ui(() => Mouse("pbMain_MouseMove", f.outputFaders[3]));
+            IAsyncResult doubleClick = f.BeginInvoke(new Action(() =>
+            {
+                Mouse("pbMain_MouseDown", f.outputFaders[3]);
+                Mouse("pbMain_MouseDoubleClick", f.outputFaders[3], 0, 2);
+            }));
+            Assert.True(app.WaitFor(() => entry() != null));
+            app.Ui(() =>
+            {
+                ((ValueEntryForm)entry()).tbxValue.Text = "-20";
+                entry().AcceptButton.PerformClick();
+            });
+            Assert.True(app.WaitFor(() => doubleClick.IsCompleted));
+            Assert.Equal("-20.0", app.Ui(() => f.outputFaders[3].UserValue));
+            // The press that opened the dialog no longer drags the fader.
+            app.Ui(() => Mouse("pbMain_MouseMove", f.outputFaders[3], 0, 1, -60));
+            Assert.Equal("-20.0", app.Ui(() => f.outputFaders[3].UserValue));
+
+            RotoryKnob knob = f.inputFxEditor.eqGainBaseKnob;
+            int before = app.Ui(() => knob.InternalValue);
+            IAsyncResult launch = f.BeginInvoke(new Action(() => f.LaunchValueEntryForm(knob, null)));
+            Assert.True(app.WaitFor(() => entry() != null));
+            app.Ui(() =>
+            {
+                ((ValueEntryForm)entry()).tbxValue.Text = "loud";
+                entry().AcceptButton.PerformClick();
+            });
+            Assert.True(app.WaitFor(() => Application.OpenForms.Cast<Form>().Any(m => m.Text == "Invalid Value")));
+            app.Ui(() => Application.OpenForms.Cast<Form>().First(m => m.Text == "Invalid Value").Close());
+            Assert.True(app.WaitFor(() => launch.IsCompleted));
+            Assert.Equal(before, app.Ui(() => knob.InternalValue));
         }
     }
 }
