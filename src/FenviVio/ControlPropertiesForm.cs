@@ -13,7 +13,7 @@ namespace FenviVio
         internal PropertyGrid propertyGrid;
         private Button btnOK;
         private Button btnCancel;
-        private Panel pnlButtons;
+        private FlowLayoutPanel pnlButtons;
 
         public ControlPropertiesForm()
         {
@@ -23,7 +23,7 @@ namespace FenviVio
         private void InitializeComponent()
         {
             this.propertyGrid = new PropertyGrid();
-            this.pnlButtons = new Panel();
+            this.pnlButtons = new FlowLayoutPanel();
             this.btnOK = new Button();
             this.btnCancel = new Button();
             this.pnlButtons.SuspendLayout();
@@ -38,17 +38,17 @@ namespace FenviVio
             // 
             // pnlButtons
             // 
-            this.pnlButtons.Controls.Add(this.btnOK);
             this.pnlButtons.Controls.Add(this.btnCancel);
+            this.pnlButtons.Controls.Add(this.btnOK);
             this.pnlButtons.Dock = DockStyle.Bottom;
-            this.pnlButtons.Height = 40;
+            this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
+            this.pnlButtons.Height = 36;
             this.pnlButtons.Name = "pnlButtons";
+            this.pnlButtons.Padding = new Padding(4);
             // 
             // btnOK
             // 
-            this.btnOK.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnOK.DialogResult = DialogResult.OK;
-            this.btnOK.Location = new Point(130, 8);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new Size(75, 23);
             this.btnOK.TabIndex = 1;
@@ -56,9 +56,7 @@ namespace FenviVio
             // 
             // btnCancel
             // 
-            this.btnCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new Point(211, 8);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new Size(75, 23);
             this.btnCancel.TabIndex = 2;

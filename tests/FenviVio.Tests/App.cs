@@ -12,7 +12,7 @@ namespace FenviVio.Tests
 {
     /// <summary>
     /// The program as Program.Main starts it: a MainForm run by Application.Run on its own UI
-    /// thread, with its settings in a registry under a temporary HOME.
+    /// thread, with its settings in a registry under the test host's own HOME (set by the test project).
     /// </summary>
     public sealed class App : IDisposable
     {
@@ -21,10 +21,6 @@ namespace FenviVio.Tests
 
         public App()
         {
-            string home = Path.Combine(Path.GetTempPath(), "FenviVio.Tests." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-
             var shown = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
@@ -59,9 +55,7 @@ namespace FenviVio.Tests
         }
 
         /// <summary>
-        /// Runs the Settings dialog as the toolbar does, sets the link to Network at the listener with
-        /// the given connect action, and presses OK; OK stores the settings, switches the link and
-        /// connects.
+        /// Connects over Network to the listener with the given connect action.
         /// </summary>
         internal void ConnectThroughSettings(AmpListener amp, AppState.eConnectAction action)
         {
@@ -74,9 +68,13 @@ namespace FenviVio.Tests
             });
         }
 
-        internal void ConnectThroughSettings(Action<AppState> change)
+        /// <summary>
+        /// Runs the Settings dialog as the toolbar does, changes the settings in it and presses OK;
+        /// OK stores the settings, switches the link and connects, which opens it or fails.
+        /// </summary>
+        internal void ConnectThroughSettings(Action<AppState> change, bool opens = true)
         {
-            Form.BeginInvoke(new Action(() => Form.appState.Settings()));
+            IAsyncResult settings = Form.BeginInvoke(new Action(() => Form.appState.Settings()));
             Assert.True(WaitFor(() => Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
             Ui(() =>
             {
@@ -84,9 +82,9 @@ namespace FenviVio.Tests
                 change((AppState)dialog.propertyGrid.SelectedObject);
                 dialog.DialogResult = DialogResult.OK;
             });
-            // The link's own thread shows "Open" when its connect step ends.
-            Assert.True(WaitFor(() => Form.ampInterface.IsOpen && Form.stsCommStatus.Text.EndsWith("  Open")
-                                          && !Application.OpenForms.OfType<ControlPropertiesForm>().Any()));
+            Assert.True(WaitFor(() => settings.IsCompleted, 30000));
+            // The link's own thread shows "Open" or "Error" when its connect step ends.
+            Assert.True(WaitFor(() => Form.ampInterface.IsOpen == opens && Form.stsCommStatus.Text.EndsWith(opens ? "  Open" : "  Error")));
         }
 
         internal void Disconnect()

@@ -155,5 +155,25 @@ namespace FenviVio.Tests
             Assert.True(app.WaitFor(() => launch.IsCompleted));
             Assert.Equal(before, app.Ui(() => knob.InternalValue));
         }
+    
+
+        [Fact]
+        public void VuDemoSettingAnimatesTheMetersWithoutAnAmplifier()
+        {
+            MainForm f = app.Form;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            Environment.SetEnvironmentVariable("AMP_STANDIN_PORT", ((System.Net.IPEndPoint)closed.LocalEndpoint).Port.ToString());
+            closed.Stop();
+            app.ConnectThroughSettings(settings =>
+            {
+                settings.AmpConnection = MainForm.eAmpInterfaces.USB;
+                settings.VuDemo = true;
+            }, false);
+            Assert.True(app.WaitFor(() => f.inputVuMeters[3].InternalValue > 0 && f.outputVuMeters[0].InternalValue > 0));
+            int level = app.Ui(() => f.inputVuMeters[3].InternalValue);
+            Assert.True(app.WaitFor(() => f.inputVuMeters[3].InternalValue != level));
+            app.Ui(() => f.appState.VuDemo = false);
+        }
     }
 }
