@@ -311,7 +311,7 @@ namespace FenviVio
 
                                     if (rxMsg.values.Length == 9)
                                     {
-                                        UInt32 mask = Convert.ToUInt32(rxMsg.values.Substring(6), 16);
+                                        UInt32 mask = Convert.ToUInt32(rxMsg.values.Substring(7), 16);
                                         UInt32 bit = 0x1;
                                         for (int i = 0; i < 7; i++)
                                         {

@@ -157,9 +157,11 @@ namespace MixerControls {
 				if (!adjusting) {
 					// A counter, not a flag, so nested device updates keep outgoing messages
 					// suppressed until the outermost one ends.
-					++FenviVio.MainForm.suppressOutgoingCommMessages;
+					// Atomic, since device values arrive on the receive thread while the UI thread
+					// also counts.
+					Interlocked.Increment(ref FenviVio.MainForm.suppressOutgoingCommMessages);
 					InternalValue = XlateFromDeviceValue(value);
-					--FenviVio.MainForm.suppressOutgoingCommMessages;
+					Interlocked.Decrement(ref FenviVio.MainForm.suppressOutgoingCommMessages);
 				}
       }
     }

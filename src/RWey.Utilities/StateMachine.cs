@@ -19,18 +19,40 @@ namespace RWey.Utilities.StateMachine
     private volatile bool abort;
     private T state;
     private volatile bool stateChanged;
+    private readonly object requestLock = new object();
+    private T requestedState;
+    private bool stateRequested;
     private bool enteringState;
     private int timeout;
     private int timeoutStart;
 
+    /// <summary>
+    /// Set on the machine's own thread, the state changes at once; set from another thread, it is
+    /// a request that takes effect before the next step, so the step running now cannot overwrite
+    /// it.
+    /// </summary>
     protected T State
     {
       get { return state; }
       set
       {
-        if (!EqualityComparer<T>.Default.Equals(state, value)) stateChanged = true;
-        state = value;
+        if (Thread.CurrentThread == thread)
+        {
+          ChangeState(value);
+          return;
+        }
+        lock (requestLock)
+        {
+          requestedState = value;
+          stateRequested = true;
+        }
       }
+    }
+
+    private void ChangeState(T value)
+    {
+      if (!EqualityComparer<T>.Default.Equals(state, value)) stateChanged = true;
+      state = value;
     }
 
     /// <summary>
@@ -58,7 +80,7 @@ namespace RWey.Utilities.StateMachine
 
     protected void Run(T initial)
     {
-      State = initial;
+      state = initial;
       stateChanged = true;
       thread = new Thread(Loop);
       thread.IsBackground = true;
@@ -84,6 +106,11 @@ namespace RWey.Utilities.StateMachine
       int stepsInState = 0;
       while (!abort)
       {
+        lock (requestLock)
+        {
+          if (stateRequested) ChangeState(requestedState);
+          stateRequested = false;
+        }
         enteringState = stateChanged;
         stateChanged = false;
         stepsInState = enteringState ? 0 : stepsInState + 1;
@@ -98,7 +125,7 @@ namespace RWey.Utilities.StateMachine
         }
         if (stepsInState > BUSY_STEPS_BEFORE_SLEEP && !stateChanged) Thread.Sleep(1);
       }
-      State = AbortState;
+      ChangeState(AbortState);
       enteringState = true;
       try { StateProcessor(); }
       catch (Exception e) { Console.WriteLine("{0}: {1} - {2}", thread.Name, e.GetType(), e.Message); }

@@ -156,7 +156,8 @@ int HidD_SetNumInputBuffers(intptr_t handle, int count)
 int ReadFile(intptr_t handle, uint8_t *buffer, uint32_t length, uint32_t *read, void *overlapped)
 {
     ssize_t n = recv((int)handle, buffer + 2, length - 2, MSG_DONTWAIT);
-    if (n == 0 || (n < 0 && errno != EAGAIN && errno != EWOULDBLOCK)) {
+    /* Nothing yet, or a signal (Mono's collector sends them), gives an empty report. */
+    if (n == 0 || (n < 0 && errno != EAGAIN && errno != EWOULDBLOCK && errno != EINTR)) {
         errno = ERROR_DEVICE_NOT_CONNECTED;
         return FALSE;
     }
@@ -169,12 +170,18 @@ int ReadFile(intptr_t handle, uint8_t *buffer, uint32_t length, uint32_t *read, 
 
 int WriteFile(intptr_t handle, const uint8_t *buffer, uint32_t length, uint32_t *written, void *overlapped)
 {
-    uint32_t count = buffer[1];
+    uint32_t count = buffer[1], sent = 0;
     if (count > length - 2)
         count = length - 2;
-    if (send((int)handle, buffer + 2, count, MSG_NOSIGNAL) != (ssize_t)count) {
-        errno = ERROR_DEVICE_NOT_CONNECTED;
-        return FALSE;
+    while (sent < count) {
+        ssize_t n = send((int)handle, buffer + 2 + sent, count - sent, MSG_NOSIGNAL);
+        if (n < 0 && errno == EINTR)
+            continue;
+        if (n <= 0) {
+            errno = ERROR_DEVICE_NOT_CONNECTED;
+            return FALSE;
+        }
+        sent += n;
     }
     *written = length;
     return TRUE;

@@ -71,6 +71,16 @@ namespace FenviVio.Tests
             Assert.True(app.WaitFor(() => app.Form.inputFaders[2].DeviceValue == -120));
             Assert.Equal("-12.0", app.Ui(() => app.Form.inputFaders[2].UserValue));
         }
+
+        [Fact]
+        public void InputVuReportSetsTheLevelsAndTheClipFlagsOfItsMask()
+        {
+            MainForm f = app.Form;
+            f.RxMessageParser("sivu:800000G41");
+            Assert.True(app.WaitFor(() => f.inputVuMeters[6].Clipped && f.inputVuMeters[0].Clipped
+                                          && f.inputVuMeters[6].InternalValue == 1000 && f.inputVuMeters[0].InternalValue == 501));
+            Assert.False(app.Ui(() => f.inputVuMeters[1].Clipped));
+        }
     
 
         /// <summary>
