@@ -49,8 +49,8 @@ namespace FenviVio.Tests
             bool input = kind == "Input";
             Form editor = input ? (Form)f.inputFxEditor : f.outputFxEditor;
             Form otherEditor = input ? (Form)f.outputFxEditor : f.inputFxEditor;
-            PushButton[] fxButtons = input ? f.inputFxButtons : f.outputFxButtons;
-            Action<PushButton> open = b => { if (input) f.InputFxButtonClicked(b, null); else f.OutputFxButtonClicked(b, null); };
+            Action<int> open = i => { if (input) f.InputFxButtonClicked(f.inputFxButtons[i], null); else f.OutputFxButtonClicked(f.outputFxButtons[i], null); };
+            Action<int> openOther = i => { if (input) f.OutputFxButtonClicked(f.outputFxButtons[i], null); else f.InputFxButtonClicked(f.inputFxButtons[i], null); };
             Func<RotoryKnob> gainKnob = () => input ? f.inputFxEditor.eqGainBaseKnob : f.outputFxEditor.eqGainBaseKnob;
             Func<int> storedGain = () => (input ? f.ampState.inputFxControls : f.ampState.outputFxControls)[1].eqGainBase;
 
@@ -58,16 +58,15 @@ namespace FenviVio.Tests
             {
                 app.ConnectThroughSettings(amp, AppState.eConnectAction.None);
 
-                Open(() => open(fxButtons[0]), editor);
+                Open(() => open(0), editor);
                 app.Ui(() => { gainKnob().InternalValue = 150; MenuItem(editor, "cmiCopy").PerformClick(); });
                 Close(editor);
 
-                Open(() => (input ? (Action<PushButton>)(b => f.OutputFxButtonClicked(b, null)) : b => f.InputFxButtonClicked(b, null))(
-                         (input ? f.outputFxButtons : f.inputFxButtons)[1]), otherEditor);
+                Open(() => openOther(1), otherEditor);
                 Assert.False(app.Ui(() => MenuItem(otherEditor, "cmiPaste").Enabled), "paste offered in the other kind of editor");
                 Close(otherEditor);
 
-                Open(() => open(fxButtons[1]), editor);
+                Open(() => open(1), editor);
                 amp.Clear();
                 app.Ui(() => MenuItem(editor, "cmiPaste").PerformClick());
                 Assert.Equal(150, app.Ui(() => gainKnob().InternalValue));
