@@ -9,7 +9,6 @@
  * preloaded so that the kernel32 calls resolve here.
  */
 #include <errno.h>
-#include <fcntl.h>
 #include <netinet/in.h>
 #include <netinet/tcp.h>
 #include <arpa/inet.h>
@@ -87,7 +86,7 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
     const char *port = getenv("AMP_STANDIN_PORT");
     struct sockaddr_in addr;
     int one = 1;
-    int fd, high;
+    int fd;
 
     if (strcmp(name, device_path) != 0) {
         errno = ENOENT;
@@ -107,13 +106,6 @@ intptr_t CreateFile(const char *name, uint32_t access, uint32_t share, void *sec
         return -1;
     }
     setsockopt(fd, IPPROTO_TCP, TCP_NODELAY, &one, sizeof one);
-    /* Kept above the low numbers that closed handles of the program leave for reuse, so a late
-     * close of one of those cannot end the device's connection. */
-    high = fcntl(fd, F_DUPFD_CLOEXEC, 256);
-    if (high >= 0) {
-        close(fd);
-        fd = high;
-    }
     if (device_fd >= 0)
         close(device_fd);
     device_fd = fd;

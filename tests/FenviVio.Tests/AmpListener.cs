@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -16,6 +17,7 @@ namespace FenviVio.Tests
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly List<string> frames = new List<string>();
         private TcpClient client;
+        private volatile bool disposed;
 
         internal AmpListener()
         {
@@ -32,14 +34,23 @@ namespace FenviVio.Tests
                 TcpClient c = listener.AcceptTcpClient();
                 lock (frames) client = c;
                 var frame = new StringBuilder();
-                int b;
-                while ((b = c.GetStream().ReadByte()) >= 0)
+                var buffer = new byte[256];
+                while (!disposed)
                 {
-                    frame.Append((char)b);
-                    if (b == '!')
+                    int n;
+                    // Mono ends a blocking read that a signal interrupts with an IOException; the
+                    // connection is still there, so the read is made again.
+                    try { n = c.GetStream().Read(buffer, 0, buffer.Length); }
+                    catch (IOException) { if (disposed) break; continue; }
+                    if (n <= 0) break;
+                    for (int i = 0; i < n; i++)
                     {
-                        lock (frames) frames.Add(frame.ToString());
-                        frame.Clear();
+                        frame.Append((char)buffer[i]);
+                        if (buffer[i] == '!')
+                        {
+                            lock (frames) frames.Add(frame.ToString());
+                            frame.Clear();
+                        }
                     }
                 }
             }
@@ -71,6 +82,7 @@ namespace FenviVio.Tests
 
         public void Dispose()
         {
+            disposed = true;
             listener.Stop();
             lock (frames) if (client != null) client.Close();
         }
