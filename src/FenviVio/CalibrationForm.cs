@@ -264,8 +264,8 @@ namespace FenviVio
         {
             bool Visable = false;
             // When called off the UI thread, the check runs again on the UI thread and its result
-            // is returned through the captured variable.
-            if (InvokeRequired)
+            // is returned through the captured variable; a form with no handle is not shown.
+            if (InvokeRequired && IsHandleCreated)
             {
                 this.Invoke(new MethodInvoker(delegate
                 {

@@ -210,7 +210,7 @@ namespace FenviVio {
 
         internal bool Displayed(int Index) {
             bool Visable = false;
-            if (this.InvokeRequired) {
+            if (this.InvokeRequired && this.IsHandleCreated) {
                 this.Invoke(new MethodInvoker(() => { Visable = Displayed(Index); }));
             } else {
                 if (this.Visible && Index == currentFxIndex) Visable = true;

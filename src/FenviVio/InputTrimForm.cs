@@ -180,8 +180,8 @@ namespace FenviVio
         {
             bool Visible = false;
             // This may be called from another thread. Invoke reruns it on the UI thread, where
-            // Visible and currentIndex are read.
-            if (this.InvokeRequired)
+            // Visible and currentIndex are read; a form with no handle is not shown.
+            if (this.InvokeRequired && this.IsHandleCreated)
             {
                 MethodInvoker del = delegate()
                 {

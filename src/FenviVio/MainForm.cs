@@ -82,6 +82,8 @@ namespace FenviVio
         internal enum eAmpModeIndex { LoopA, LoopB };
         internal AmpInterface ampInterface;
 
+        // Per thread: a thread raises it to hold back only the changes made on that thread.
+        [ThreadStatic]
         internal static int suppressOutgoingCommMessages = 0;
 
         public RotoryKnob[,] inputKnobs;
@@ -257,7 +259,7 @@ namespace FenviVio
 
             try
             {
-                rxMessageQueue.Enqueue(rxMessage);
+                lock (rxMessageQueue) rxMessageQueue.Enqueue(rxMessage);
                 rxMsgEvent.Set();
             }
             catch (Exception e)
@@ -288,7 +290,8 @@ namespace FenviVio
                         {
                             while (rxMessageQueue.Count > 0)
                             {
-                                RxMessage rxMsg = rxMessageQueue.Dequeue();
+                                RxMessage rxMsg;
+                                lock (rxMessageQueue) rxMsg = rxMessageQueue.Dequeue();
 
                                 if (rxMsg.item == "ivu")
                                 {

@@ -408,7 +408,7 @@ namespace FenviVio
         internal bool Displayed(int Index)
         {
             bool Visable = false;
-            if (this.InvokeRequired)
+            if (this.InvokeRequired && this.IsHandleCreated)
             {
                 this.Invoke(new MethodInvoker(delegate()
                 {

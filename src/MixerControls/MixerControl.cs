@@ -157,11 +157,9 @@ namespace MixerControls {
 				if (!adjusting) {
 					// A counter, not a flag, so nested device updates keep outgoing messages
 					// suppressed until the outermost one ends.
-					// Atomic, since device values arrive on the receive thread while the UI thread
-					// also counts.
-					Interlocked.Increment(ref FenviVio.MainForm.suppressOutgoingCommMessages);
+					++FenviVio.MainForm.suppressOutgoingCommMessages;
 					InternalValue = XlateFromDeviceValue(value);
-					Interlocked.Decrement(ref FenviVio.MainForm.suppressOutgoingCommMessages);
+					--FenviVio.MainForm.suppressOutgoingCommMessages;
 				}
       }
     }

@@ -77,6 +77,22 @@ namespace FenviVio.Tests
                 app.Disconnect();
             }
         }
+
+
+        [Fact]
+        public void ReplyForAnItemOfAClosedEditorReachesTheStoredStateAndTheEditorShownAgain()
+        {
+            MainForm f = app.Form;
+            Action open = () => f.InputFxButtonClicked(f.inputFxButtons[0], null);
+            Open(open, f.inputFxEditor);
+            Close(f.inputFxEditor);
+
+            f.RxMessageParser("s1@ieqb:-60");
+            Assert.True(app.WaitFor(() => f.ampState.inputFxControls[0].eqGainBase == f.inputFxEditor.EqGainFromDeviceValue(-60)));
+            Open(open, f.inputFxEditor);
+            Assert.Equal(-60, app.Ui(() => f.inputFxEditor.eqGainBaseKnob.DeviceValue));
+            Close(f.inputFxEditor);
+        }
     
 
         /// <summary>

@@ -56,6 +56,37 @@ namespace FenviVio.Tests
         }
 
         [Fact]
+        public void ChangeOnTheUiThreadIsSentWhileTheReceiveThreadAppliesADeviceValue()
+        {
+            MainForm f = app.Form;
+            var inside = new ManualResetEvent(false);
+            var release = new ManualResetEvent(false);
+            MixerControls.MixerControl busy = f.inputFaders[6];
+            MixerControls.MixerControl.dXlateFromDeviceValue xlate = busy.XlateFromDeviceValue;
+            // The receive thread stops inside the device-value update of this fader.
+            busy.XlateFromDeviceValue = v => { inside.Set(); release.WaitOne(); return xlate(v); };
+            try
+            {
+                using (var amp = new AmpListener())
+                {
+                    app.ConnectThroughSettings(amp, AppState.eConnectAction.None);
+                    f.RxMessageParser("s7@ivol:-100");
+                    Assert.True(inside.WaitOne(5000));
+                    int mute = app.Ui(() => f.outputMuteButtons[1].InternalValue = 1 - f.outputMuteButtons[1].InternalValue);
+                    Assert.True(amp.WaitForFrame("=s2@omute:" + mute + "!"), string.Join(" ", amp.Frames));
+                    release.Set();
+                    Assert.True(app.WaitFor(() => busy.DeviceValue == -100));
+                    app.Disconnect();
+                }
+            }
+            finally
+            {
+                release.Set();
+                busy.XlateFromDeviceValue = xlate;
+            }
+        }
+
+        [Fact]
         public void UsbLinkConnectsThroughTheHidStandInSendsAndReceives()
         {
             using (var amp = new AmpListener())
