@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using MixerControls;
@@ -279,6 +280,20 @@ namespace FenviVio
 			internal int delay;
 			internal int inHpFilter;
 
+		}
+
+		/// <summary>
+		/// A configuration file may build only the state's own types, so a file from elsewhere
+		/// cannot make the formatter create any other object.
+		/// </summary>
+		internal sealed class FileBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				if (typeName == typeof(AmpState).FullName) return typeof(AmpState);
+				if (typeName == typeof(FxControlValues).FullName) return typeof(FxControlValues);
+				throw new SerializationException("Not a mixer configuration: " + typeName);
+			}
 		}
 
 

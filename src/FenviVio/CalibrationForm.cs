@@ -308,7 +308,9 @@ namespace FenviVio
 
                 if (parent.mainModeButtons[1].InternalValue == 1)  //Phased Array
                 {
-                    if (calLoopButton.InternalValue == 0) // Calibrate loop A
+                    // The phased-array button is the one shown in this mode. In its AB state
+                    // both levels were stored when it was entered, so nothing is left to store.
+                    if (calPhasedArrayButton.InternalValue == 0) // Calibrate loop A
                     {
                         OutputCalibrationLevelA = cvdb;
                         // ocal takes tenths of a dB, and the cast truncates. For example -12.55
@@ -316,7 +318,7 @@ namespace FenviVio
                         parent.ampInterface.SetCommand("1", "ocal", (int)(OutputCalibrationLevelA * 10.0));
                         parent.outputFaders[0].UserValue = OutputCalibrationLevelA.ToString();
                     }
-                    else if (calLoopButton.InternalValue == 1) // Calibrate loop B, adding back the offset (relative to A)
+                    else if (calPhasedArrayButton.InternalValue == 1) // Calibrate loop B, adding back the offset (relative to A)
                     {
                         // Level B is level A plus the offset, so it depends on A having been
                         // stored first.
@@ -455,8 +457,9 @@ namespace FenviVio
                         pageScale /= (Control.ModifierKeys == Keys.Control) ? (15.0f / 16.0f) : (7.0f / 8.0f);
                     }
                 }
-                // Zoom levels within 8% of 1 snap to exactly 1.
-                if (pageScale >= 0.92f && pageScale <= 1.08f)
+                // Plain steps within 8% of 1 snap to exactly 1; Ctrl's finer steps do not, so they
+                // can leave 1.
+                if (Control.ModifierKeys != Keys.Control && pageScale >= 0.92f && pageScale <= 1.08f)
                     pageScale = 1.0f;
 
                 // adjust pageOffset so that oldMouseLogical is now at mouse location
@@ -726,7 +729,7 @@ namespace FenviVio
                 }
             }
 
-            parent.loopCurAvg = 0.0;
+            parent.loopCurAvg = parent.loopCurBAvg = 0.0;
             
 
             if (parent.mainModeButtons[1].InternalValue == 1)  //Phased Array
@@ -851,9 +854,10 @@ namespace FenviVio
         {
             try
             {
-                // For example 1.0 gives 1.25 * 80 = 100, which XlateToUserValue turns back into
-                // 1.0.
-                double db = Convert.ToDouble(uval) + 0.25;
+                // The quarter is added away from zero. For example 1.0 gives 1.25 * 80 = 100,
+                // which XlateToUserValue turns back into 1.0, and -1.0 gives -100.
+                double db = Convert.ToDouble(uval);
+                db += Math.Sign(db) * 0.25;
                 int converted_db = (int)((db * 80.0));
                 return converted_db;
             }

@@ -148,7 +148,17 @@ namespace FenviVio
                     serialPort.Handshake = Handshake.None;
                     serialPort.DtrEnable = true;
                     serialPort.RtsEnable = true;
-                    serialPort.Open();
+                    try { serialPort.Open(); }
+                    catch (Exception e)
+                        {
+                        // A busy, absent or refused port leaves the link closed and idle; the name is
+                        // cleared so that connecting to the same port again tries it again.
+                        Console.WriteLine("Comm Port Open Error - {0} : {1}", e.GetType().ToString(), e.Message);
+                        parent.SetStatusLabel("stsCommStatus", portName + "  Error", parent.LIGHT_RED);
+                        portName = "";
+                        State = eCommState.Idle;
+                        break;
+                        }
                     // Drops bytes received before this point so framing starts clean; done before
                     // the status label, which waits for the UI thread while the replies come in.
                     serialPort.DiscardInBuffer();

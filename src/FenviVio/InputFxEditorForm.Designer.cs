@@ -158,9 +158,10 @@ namespace FenviVio {
             inputFilterButton.AddImage(fxHiPassFreq3Bmp);
             inputFilterButton.AddImage(fxHiPassFreq4Bmp);
             inputFilterButton.AddTile("Off");
-            inputFilterButton.AddTile("40 Hz");
-            inputFilterButton.AddTile("80 Hz");
-            inputFilterButton.AddTile("120 Hz");
+            inputFilterButton.AddTile("31 Hz");
+            inputFilterButton.AddTile("62 Hz");
+            inputFilterButton.AddTile("125 Hz");
+            inputFilterButton.AddTile("500 Hz");
             inputFilterButton.ItemString = "ihpf";
             inputFilterButton.InternalValue = 0;
             inputFilterButton.SetRange(0, 4);
@@ -321,7 +322,8 @@ namespace FenviVio {
                     if (pageScale < 2.0)
                         pageScale /= (Control.ModifierKeys == Keys.Control) ? (15.0f / 16.0f) : (7.0f / 8.0f);
                 }
-                if (pageScale >= 0.92f && pageScale <= 1.08f) pageScale = 1.0f;
+                // Only plain steps snap to 1, so Ctrl's finer steps can leave it.
+                if (Control.ModifierKeys != Keys.Control && pageScale >= 0.92f && pageScale <= 1.08f) pageScale = 1.0f;
                 pageOffset = PageOffsetFromCL(e.Location, p);
                 pbMain.Invalidate();
             }
@@ -489,7 +491,9 @@ namespace FenviVio {
 
         private int EqGainFromUserValue(string uval) {
             try {
-                double dval = Convert.ToDouble(uval) + 0.25;
+                // The quarter is added away from zero, so -1.0 gives -50 as 1.0 gives 50.
+                double dval = Convert.ToDouble(uval);
+                dval += Math.Sign(dval) * 0.25;
                 return (int)(dval * 40);
             } catch (Exception e) {
                 string message = e.Message;

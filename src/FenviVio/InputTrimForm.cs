@@ -401,8 +401,9 @@ namespace FenviVio
                         else pageScale /= 0.875F;
                     }
                 }
-                // A scale within 8% of 1 snaps to exactly 1, e.g. 0.95 → 1.0.
-                if (pageScale >= 0.92F && pageScale <= 1.08F) pageScale = 1.0f;
+                // After a plain step a scale within 8% of 1 snaps to exactly 1, e.g. 0.95 → 1.0;
+                // Ctrl's finer steps do not snap, so they can leave 1.
+                if (ModifierKeys != Keys.Control && pageScale >= 0.92F && pageScale <= 1.08F) pageScale = 1.0f;
                 pageOffset = PageOffsetFromCL(e.Location, clp);
                 pbMain.Invalidate();
             }

@@ -156,6 +156,7 @@ namespace FenviVio
         internal Cursor panCursor;
 
         public double loopCurAvg;
+        public double loopCurBAvg;
 
         private struct RxMessage
         {
@@ -1369,8 +1370,8 @@ namespace FenviVio
                         {
                             loopCurAvg = Math.Round(((loopCurAvg * (LOOP_SAMPLES - 1)) + (Convert.ToDouble(currents[0]) / 10)) / LOOP_SAMPLES, 3);
                             calibrationForm.calCurrentReadout.Name = String.Format("{0:0.00}", loopCurAvg);
-                            loopCurAvg = Math.Round(((loopCurAvg * (LOOP_SAMPLES - 1)) + (Convert.ToDouble(currents[2]) / 10)) / LOOP_SAMPLES, 3);
-                            calibrationForm.calCurrentLoopBReadout.Name = String.Format("{0:0.00}", loopCurAvg);
+                            loopCurBAvg = Math.Round(((loopCurBAvg * (LOOP_SAMPLES - 1)) + (Convert.ToDouble(currents[2]) / 10)) / LOOP_SAMPLES, 3);
+                            calibrationForm.calCurrentLoopBReadout.Name = String.Format("{0:0.00}", loopCurBAvg);
                         }
                         break;
 
@@ -3088,7 +3089,7 @@ private void BuildInputVuMeters(int inputCount)
             try
             {
                 openFileStream = System.IO.File.OpenRead(dia.FileName);
-                var deserializer = new BinaryFormatter();
+                var deserializer = new BinaryFormatter { Binder = new AmpState.FileBinder() };
                 ampState = (AmpState)deserializer.Deserialize(openFileStream);
                 AmpStateFilename = dia.FileName;
                 this.Text = String.Format("{0} - {1}", MainForm.APP_TITLEBAR_TEXT, GetFileNameFromPath(AmpStateFilename));
@@ -3257,7 +3258,7 @@ private void BuildInputVuMeters(int inputCount)
                     if (appState.currentView.pageScale < 2.0f)
                         appState.currentView.pageScale /= (Control.ModifierKeys == Keys.Control) ? 0.9375f : 0.875f;
                 }
-                if (appState.currentView.pageScale >= 0.92f && appState.currentView.pageScale <= 1.08f)
+                if (Control.ModifierKeys != Keys.Control && appState.currentView.pageScale >= 0.92f && appState.currentView.pageScale <= 1.08f)
                     appState.currentView.pageScale = 1.0f;
 
                 appState.currentView.pageOffset = PageOffsetFromCL(e.Location, logical);

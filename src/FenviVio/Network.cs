@@ -86,8 +86,9 @@ namespace FenviVio
 				else
 				{
 					Console.WriteLine("TCP Client Error - {0} : {1}", e.GetType().ToString(), e.Message);
-					// Non-socket errors discard the client and are rethrown to the caller. Socket
-					// errors are only reported in the status bar.
+					// Non-socket errors close and discard the client and are rethrown to the caller.
+					// Socket errors are only reported in the status bar.
+					tcpClient.Close();
 					tcpClient = new TcpClient();
 					throw e;
 				}
@@ -123,6 +124,7 @@ namespace FenviVio
 				else
 				{
 					Console.WriteLine("TCP Client Error - {0} : {1}", e.GetType().ToString(), e.Message);
+					tcpClient.Close();
 					tcpClient = new TcpClient();
 					throw e;
 				}
@@ -145,11 +147,14 @@ namespace FenviVio
 						if (tcpClient.Connected == true)
 						{
 							Close();
-							tcpClient = new TcpClient();
 							// Gives the amplifier time to drop the old session before
 							// reconnecting.
 							Thread.Sleep(500);
 						}
+						// A client that was closed or dropped cannot connect again, so each connect
+						// starts from a new one.
+						tcpClient.Close();
+						tcpClient = new TcpClient();
 
 						if (endPoint.Address == null || endPoint.Address.ToString() == "0.0.0.0")
 						{

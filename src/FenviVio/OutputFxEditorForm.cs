@@ -640,8 +640,9 @@ namespace FenviVio
                 else if (this.pageScale < 2.0)
                     this.pageScale /= (Control.ModifierKeys == Keys.Control) ? 0.9375f : 0.875f;
 
-                // Scales near 1 snap to exactly 1, so for example 0.9375 becomes 1.0.
-                if (pageScale >= 0.92f && pageScale <= 1.08f)
+                // After a plain step, scales near 1 snap to exactly 1, so for example 0.95 becomes
+                // 1.0. Ctrl's finer steps do not snap, so they can leave 1.
+                if (Control.ModifierKeys != Keys.Control && pageScale >= 0.92f && pageScale <= 1.08f)
                     this.pageScale = 1.0f;
                 // The new offset is cursor minus logical*scale, which keeps the same logical point
                 // under the cursor.
@@ -829,8 +830,8 @@ namespace FenviVio
         /// <param name="sender"></param>
         internal void PresetsChanged(MixerControl sender)
         {
-            // Turning a preset off only repaints. Turning one on clears the others and sends the
-            // new preset.
+            // Turning one on clears the others and sends the new preset. Turning off the one that
+            // is on pushes it on again, so one preset always stays selected.
             if (sender.InternalValue == 1)
             {
                 for (int i = 0; i < presetButtons.Length; i++)
@@ -858,6 +859,8 @@ namespace FenviVio
                 // The output number is sent as a hex digit, so output 10 becomes "A".
                 parent.ampInterface.SetCommand((currentFxIndex + 1).ToString("X"), sender.ItemString, sender.Index.ToString());
             }
+            else if (Array.TrueForAll(presetButtons, p => p.InternalValue == 0))
+                sender.InternalValue = 1;
             pbMain.Invalidate();
         }
         #endregion
@@ -938,9 +941,9 @@ namespace FenviVio
             try
             {
                 double d = Convert.ToDouble(uval);
-                // The quarter-dB offset moves the result off a step boundary. For example, 2.5
-                // gives 110, which displays back as 2.5.
-                d += 0.25;
+                // The quarter-dB offset, away from zero, moves the result off a step boundary. For
+                // example, 2.5 gives 110 and -2.5 gives -110, which display back as 2.5 and -2.5.
+                d += Math.Sign(d) * 0.25;
                 return (int)(d * 20 * 2);
             }
             catch (Exception e)

@@ -172,6 +172,7 @@ namespace FenviVio
                         System.Text.Encoding.UTF8.GetBytes(tmpCmd, 0, tmpCmd.Length, CommandBytes, 1);
                         SendOutputReport(c_nInputReportSerialTransmit62, CommandBytes);
                     }
+                    else throw new UsbException("Command longer than a serial report: " + tmpCmd);
                     
                 }
                 catch (Exception ex)
@@ -232,6 +233,7 @@ namespace FenviVio
                         System.Text.Encoding.UTF8.GetBytes(tmpCmd, 0, tmpCmd.Length, CommandBytes, 1);
                         SendOutputReport(c_nInputReportSerialTransmit62, CommandBytes);
                     }
+                    else throw new UsbException("Command longer than a serial report: " + tmpCmd);
 
                 }
                 catch (Exception ex)
@@ -535,7 +537,8 @@ namespace FenviVio
                             else
                             {
                                 // Rejected handles are held only in hidHandle, not in
-                                // deviceHandle, so this call does not close them.
+                                // deviceHandle, so they are closed here.
+                                hidHandle.Close();
                                 CloseDevice();
                                 Console.WriteLine("Wrong device, closing");
                             }
@@ -543,6 +546,7 @@ namespace FenviVio
                         else
                         {
                             Console.WriteLine("Error reading device attributes.");
+                            hidHandle.Close();
                             CloseDevice();
                         }
                     }
@@ -679,7 +683,7 @@ namespace FenviVio
         /// <summary>
         /// Writes one output report sized to the device's output length, with the ID in byte 0 and
         /// nData after it. Each try allocates a fresh event, overlapped struct and pinned buffer. A
-        /// pending write is given 100 ms to complete before the next try.
+        /// pending write is given 100 ms to complete, then cancelled, before the next try.
         /// </summary>
         public unsafe void SendOutputReport(byte nReportID, byte[] nData)
         {
@@ -703,11 +707,7 @@ namespace FenviVio
 
                 
 
-                if (success)
-                {
-                    break;
-                }
-                else
+                if (!success)
                 {
                     lastError = Marshal.GetLastWin32Error();
                     if (lastError == Api.ERROR_IO_PENDING)
@@ -715,16 +715,27 @@ namespace FenviVio
                         if (outputReportComplete.WaitOne(100))
                         {
                             success = true;
-                            break;
                         }
-                        Console.WriteLine("USB SendOutputReport: Timeout waiting for asynchronous write!");
+                        else
+                        {
+                            Console.WriteLine("USB SendOutputReport: Timeout waiting for asynchronous write!");
+                            // The write is cancelled and its end awaited, so the driver is done with
+                            // the buffer and the overlapped struct before they are freed below.
+                            if (Api.CancelIo(deviceHandle))
+                                Api.GetOverlappedResult(deviceHandle, outputReportNativeOverlapped, out bytesWritten, true);
+                        }
                     }
-                    if (gchOutputReportBuffer.IsAllocated)
-                    {
-                        gchOutputReportBuffer.Free();
-                    }
-                    Overlapped.Unpack(outputReportNativeOverlapped);
-                    Overlapped.Free(outputReportNativeOverlapped);
+                }
+                // Each try frees its pinned buffer and overlapped struct, whether it wrote or not.
+                if (gchOutputReportBuffer.IsAllocated)
+                {
+                    gchOutputReportBuffer.Free();
+                }
+                Overlapped.Unpack(outputReportNativeOverlapped);
+                Overlapped.Free(outputReportNativeOverlapped);
+                if (success)
+                {
+                    break;
                 }
             }
 

@@ -97,11 +97,9 @@ namespace MixerControls
                 sectionPen.Color = Color.LightGray;
                 gdi.DrawRectangle(BorderPen, r);
                 gdi.DrawLine(BorderPen, r.Left, CurrentSepY, r.Right, CurrentSepY);
-                // BorderPen is shared, so its width is put back to 5 after the thicker column
-                // divider.
-                BorderPen.Width = 10;
-                gdi.DrawLine(BorderPen, RightColumnX, r.Top, RightColumnX, CurrentSepY);
-                BorderPen.Width = 5;
+                // BorderPen is shared, so the thicker column divider is drawn with a pen of its own.
+                using (Pen divider = new Pen(BorderPen.Color, 10))
+                    gdi.DrawLine(divider, RightColumnX, r.Top, RightColumnX, CurrentSepY);
                 }
             }
         } // class CalibrationPartition

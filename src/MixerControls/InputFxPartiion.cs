@@ -96,11 +96,10 @@ namespace MixerControls {
 
                 gdi.DrawLine(BorderPen, trimRect.Left, CompressorSepY, RightColumnX, CompressorSepY);
 
-                // The divider to the high-pass column is drawn double width; the shared BorderPen
-                // is set back to 5 so other partitions keep their width.
-                BorderPen.Width = 10;
-                gdi.DrawLine(BorderPen, RightColumnX, trimRect.Top, RightColumnX, trimRect.Bottom);
-                BorderPen.Width = 5;
+                // The divider to the high-pass column is drawn double width with a pen of its own,
+                // so the shared BorderPen keeps its width for other partitions.
+                using (Pen divider = new Pen(BorderPen.Color, 10))
+                    gdi.DrawLine(divider, RightColumnX, trimRect.Top, RightColumnX, trimRect.Bottom);
             }
         }
     }

@@ -63,10 +63,10 @@ namespace MixerControls
                 // Shrinking by half the margin on each side keeps the border inside the
                 // partition's own gap, clear of neighbouring partitions.
                 dispRect.Inflate(-(MixerControls.CanvasPartition.PartitionMargin / 2), -(MixerControls.CanvasPartition.PartitionMargin / 2));
-                // The shared border pen's width is reset before each use, so a width set elsewhere
-                // never reaches this border.
-                MixerControls.CanvasPartition.BorderPen.Width = 5;
-                gdi.DrawRectangle(MixerControls.CanvasPartition.BorderPen, dispRect);
+                // This border is 5 wide whatever the shared border pen's width, and is drawn with a
+                // pen of its own so that the shared pen keeps its width.
+                using (Pen border = new Pen(MixerControls.CanvasPartition.BorderPen.Color, 5))
+                    gdi.DrawRectangle(border, dispRect);
             }            
         }
     }

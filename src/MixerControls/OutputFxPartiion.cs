@@ -130,11 +130,10 @@ namespace MixerControls
                     gdi.DrawRectangle(BorderPen, rc);
                     gdi.DrawLine(BorderPen, rc.Left, AgcSepY, RightColumnX, AgcSepY);
 
-                    // The column divider is drawn twice as thick. The width goes back to 5
-                    // afterwards because BorderPen is shared by later drawing.
-                    BorderPen.Width = 10f;
-                    gdi.DrawLine(BorderPen, RightColumnX, rc.Top, RightColumnX, rc.Bottom);
-                    BorderPen.Width = 5f;
+                    // The column divider is drawn twice as thick, with a pen of its own because
+                    // BorderPen is shared by later drawing.
+                    using (Pen divider = new Pen(BorderPen.Color, 10f))
+                        gdi.DrawLine(divider, RightColumnX, rc.Top, RightColumnX, rc.Bottom);
                 } else
                 {
                     gdi.DrawString("Equalizer", sectionTitleFont, Brushes.DarkBlue, 415f, 40f);
@@ -165,9 +164,8 @@ namespace MixerControls
                     gdi.DrawRectangle(BorderPen, rc);
                     gdi.DrawLine(BorderPen, rc.Left, AgcSepY, RightColumnX, AgcSepY);
 
-                    BorderPen.Width = 10f;
-                    gdi.DrawLine(BorderPen, RightColumnX, rc.Top, RightColumnX, rc.Bottom);
-                    BorderPen.Width = 5f;
+                    using (Pen divider = new Pen(BorderPen.Color, 10f))
+                        gdi.DrawLine(divider, RightColumnX, rc.Top, RightColumnX, rc.Bottom);
                 }
             }
         }

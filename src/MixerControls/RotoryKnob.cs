@@ -256,9 +256,9 @@ namespace MixerControls
                         // These branches handle the wrap where atan2 jumps between +π and -π, so
                         // crossing the left side does not count as almost a full turn.
                         if (lastAngle > (Math.PI / 2.0) && angle < -(Math.PI / 2.0))
-                            deltaAngle = angle + (Math.PI - angle) + (angle + Math.PI);
+                            deltaAngle = (Math.PI - lastAngle) + (angle + Math.PI);
                         else if (lastAngle < -(Math.PI / 2.0) && angle > (Math.PI / 2.0))
-                            deltaAngle = angle - Math.PI - (Math.PI - angle);
+                            deltaAngle = angle - Math.PI - (Math.PI + lastAngle);
                         else
                             deltaAngle = (angle - lastAngle);
 
@@ -287,8 +287,10 @@ namespace MixerControls
         public override void OnMouseUp(Point p, System.Windows.Forms.MouseEventArgs e)
         {
             base.OnMouseUp(p, e);
-            // A multiplier set during the drag lasts only until the mouse is released.
+            // A multiplier set during the drag lasts only until the mouse is released, and a
+            // circular drag's angles start again with the next drag.
             MouseMultiplier = DEFAULT_MOUSE_MULTIPLIER;
+            lastAngle = Double.NaN;
             RenderRequest();
         }
 

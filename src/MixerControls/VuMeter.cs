@@ -262,9 +262,10 @@ namespace MixerControls
 
 		public override void ShowProperties()
 		{
-			// The dialog edits a shallow copy. Only the listed settings are copied back on OK, so
-			// Cancel leaves this meter untouched.
+			// The dialog edits a shallow copy. Only the listed settings are copied back on OK, and
+			// the shared persistence, which the copy's setter writes, is put back on Cancel.
 			VuMeter testVM = (VuMeter)this.MemberwiseClone();
+			int persistenceBefore = persistence;
 			ControlPropertiesForm cpf = new ControlPropertiesForm();
 
 			cpf.Location = Parent.LocateChildWindow(cpf, this, Parent.pbMain);
@@ -281,6 +282,8 @@ namespace MixerControls
 				persistence = testVM.Persistence;
 				clipThreshold = testVM.clipThreshold;
 			}
+			else persistence = persistenceBefore;
+			cpf.Dispose();
 		}
 
 		public override void OnMouseUp(Point p, MouseEventArgs e)
@@ -296,7 +299,6 @@ namespace MixerControls
 		{
 			if (boundary.IsEmpty || rangeValid == false) return;
 
-			persistentLevel = 0;
 			// Example: value 400 in range 0..800 with 16 bars gives 400 * 16 / 800 = 8 lit bars.
 			currentLevel = internalValue * NumOfBars / (maxValue - minValue);
 

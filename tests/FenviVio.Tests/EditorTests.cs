@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using MixerControls;
 using Xunit;
@@ -95,21 +97,44 @@ namespace FenviVio.Tests
         }
     
 
-        /// <summary>
-        /// Clicks a toolbar button, then answers the file dialog it opens with the path.
-        /// </summary>
-        private void ClickAndAnswerFileDialog(string button, string title, string initialName, string path)
+        private static ToolStripButton ToolbarButton(MainForm f, string button)
         {
-            var toolbarButton = (ToolStripButton)typeof(MainForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Form);
+            return (ToolStripButton)typeof(MainForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+        }
+
+        /// <summary>
+        /// Clicks a toolbar button, then answers the file dialog it opens with the path, and closes
+        /// the message box with the given title that follows.
+        /// </summary>
+        private void ClickAndAnswerFileDialog(string button, string title, string initialName, string path, string message = null)
+        {
+            var toolbarButton = ToolbarButton(app.Form, button);
             IAsyncResult click = app.Form.BeginInvoke(new Action(() => toolbarButton.PerformClick()));
-            Func<Form> dialog = () => Application.OpenForms.Cast<Form>().FirstOrDefault(d => d.Text == title);
-            Assert.True(app.WaitFor(() => dialog() != null), title);
+            Func<string, Form> window = text => Application.OpenForms.Cast<Form>().FirstOrDefault(d => d.Text == text);
+            Assert.True(app.WaitFor(() => window(title) != null), title);
             app.Ui(() =>
             {
-                dialog().Controls.OfType<ComboBox>().First(c => c.Text == initialName).Text = path;
-                dialog().Controls.OfType<Button>().First(b => b.Text == (title == "Open" ? "Open" : "Save")).PerformClick();
+                window(title).Controls.OfType<ComboBox>().First(c => c.Text == initialName).Text = path;
+                window(title).Controls.OfType<Button>().First(b => b.Text == (title == "Open" ? "Open" : "Save")).PerformClick();
             });
+            if (message != null)
+            {
+                Assert.True(app.WaitFor(() => window(message) != null), message);
+                app.Ui(() => window(message).Close());
+            }
             Assert.True(app.WaitFor(() => click.IsCompleted));
+        }
+
+        /// <summary>
+        /// A type of this test's own, which marks when a formatter builds it.
+        /// </summary>
+        [Serializable]
+        private sealed class NotAConfiguration
+        {
+            internal static bool built;
+
+            [OnDeserialized]
+            private void Built(StreamingContext context) { built = true; }
         }
 
         [Fact]
@@ -132,9 +157,56 @@ namespace FenviVio.Tests
                 Assert.EndsWith(Path.GetFileName(path), app.Ui(() => f.Text));
                 Assert.True(amp.WaitForFrame("=s5@ivol:" + app.Ui(() => f.inputFaders[4].DeviceValue) + "!") && amp.WaitForFrame("=s4@omute:1!"),
                             string.Join(" ", amp.Frames));
+
+                // A file that holds anything but a configuration is refused before its objects are built.
+                using (FileStream other = File.Create(path))
+                    new BinaryFormatter().Serialize(other, new NotAConfiguration());
+                object loaded = app.Ui(() => f.ampState);
+                ClickAndAnswerFileDialog("tsbtOpen", "Open", "*.cfg", path, "File Load Error");
+                Assert.False(NotAConfiguration.built);
+                Assert.Same(loaded, app.Ui(() => f.ampState));
                 app.Disconnect();
             }
             File.Delete(path);
+        }
+
+        [Fact]
+        public void CalibrationStoresTheLevelOfTheLoopShownAndReadsBothLoopCurrents()
+        {
+            MainForm f = app.Form;
+            CalibrationForm cal = f.calibrationForm;
+            Action calibrate = () => ToolbarButton(f, "tsbtCalibrate").PerformClick();
+            using (var amp = new AmpListener())
+            {
+                app.ConnectThroughSettings(amp, AppState.eConnectAction.None);
+                // Speaker mode calibrates with the plain loop button held at B.
+                app.Ui(() => f.mainModeButtons[2].InternalValue = 1);
+                Open(calibrate, cal);
+                Close(cal);
+
+                // Phased array shows its own loop button, at A.
+                app.Ui(() => f.mainModeButtons[1].InternalValue = 1);
+                Open(calibrate, cal);
+                app.Ui(() => cal.calVolumeKnob.UserValue = "-12");
+                app.Ui(() => cal.calVolumeOffsetKnob.UserValue = "-1");
+                Assert.Equal("-1.0", app.Ui(() => cal.calVolumeOffsetKnob.UserValue));
+                app.Ui(() => cal.pbMain.Refresh());
+                Assert.Equal(8, CanvasPartition.BorderPen.Width);
+                amp.Clear();
+                Close(cal);
+                Assert.True(amp.WaitForFrame("=s1@ocal:-120!"), string.Join(" ", amp.Frames));
+
+                // In the AB state each loop's current has its own average.
+                Open(calibrate, cal);
+                app.Ui(() => cal.calPhasedArrayButton.InternalValue = 2);
+                f.RxMessageParser("sloopcur:100,0,300,0");
+                Assert.True(app.WaitFor(() => cal.calCurrentReadout.Name == "2.50" && cal.calCurrentLoopBReadout.Name == "7.50"),
+                            app.Ui(() => cal.calCurrentReadout.Name + " " + cal.calCurrentLoopBReadout.Name));
+                Close(cal);
+
+                app.Ui(() => f.mainModeButtons[0].InternalValue = 1);
+                app.Disconnect();
+            }
         }
     }
 }

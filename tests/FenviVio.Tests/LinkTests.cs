@@ -116,6 +116,12 @@ namespace FenviVio.Tests
             using (Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + tty + " tcp:127.0.0.1:" + amp.Port) { UseShellExecute = false }))
             {
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(tty), 5000));
+                // A port that is not there is shown in error, and the link stays closed.
+                app.ConnectThroughSettings(settings =>
+                {
+                    settings.AmpConnection = MainForm.eAmpInterfaces.Serial;
+                    settings.CommPort = tty + ".absent";
+                }, false);
                 app.ConnectThroughSettings(settings =>
                 {
                     settings.AmpConnection = MainForm.eAmpInterfaces.Serial;

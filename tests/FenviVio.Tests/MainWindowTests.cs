@@ -164,8 +164,65 @@ namespace FenviVio.Tests
             app.Ui(() => Application.OpenForms.Cast<Form>().First(m => m.Text == "Invalid Value").Close());
             Assert.True(app.WaitFor(() => launch.IsCompleted));
             Assert.Equal(before, app.Ui(() => knob.InternalValue));
+
+            // A negative gain typed into either FX editor is kept as typed.
+            foreach (RotoryKnob gain in new[] { f.inputFxEditor.eqGainBaseKnob, f.outputFxEditor.eqGainBaseKnob })
+            {
+                launch = f.BeginInvoke(new Action(() => f.LaunchValueEntryForm(gain, null)));
+                Assert.True(app.WaitFor(() => entry() != null));
+                app.Ui(() =>
+                {
+                    ((ValueEntryForm)entry()).tbxValue.Text = "-1";
+                    entry().AcceptButton.PerformClick();
+                });
+                Assert.True(app.WaitFor(() => launch.IsCompleted));
+                Assert.Equal(-10, app.Ui(() => gain.DeviceValue));
+            }
         }
     
+
+        [Fact]
+        public void VuMeterKeepsItsPeakAsDarkBarsAfterTheLevelFalls()
+        {
+            InputVuMeter vu = app.Form.inputVuMeters[5];
+            Color bar = app.Ui(() =>
+            {
+                vu.InternalValue = vu.MaxInternalValue;
+                vu.InternalValue = vu.MaxInternalValue / 4;
+                using (var bitmap = new Bitmap(vu.Boundary.Right, vu.Boundary.Bottom))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    vu.Render(g, vu.Boundary);
+                    // The middle of the 9th bar from the bottom, above the 4 bars still lit.
+                    return bitmap.GetPixel(vu.Boundary.Right - 99 + 18, vu.Boundary.Bottom - 50 - 20 * 8 + 8);
+                }
+            });
+            app.Ui(() => vu.InternalValue = 0);
+            Assert.Equal(((SolidBrush)VuMeter.DarkGreenBrush).Color.ToArgb(), bar.ToArgb());
+        }
+
+        [Fact]
+        public void CircularKnobDragAcrossTheLeftSideMovesByTheAngleSweptAndANewDragStartsAfresh()
+        {
+            app.Ui(() =>
+            {
+                var knob = new RotoryKnob();
+                knob.SetRange(0, 1000);
+                knob.AdjustType = ControlAdjustType.Circular;
+                knob.InternalValue = 500;
+                var left = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+                // Angles are taken around the knob's location, here the origin; a quarter turn is the whole range.
+                knob.OnMouseDown(new Point(-100, 10), left);
+                knob.OnMouseMove(new Point(-100, 10));
+                knob.OnMouseMove(new Point(-100, -10));
+                Assert.Equal(374, knob.InternalValue);
+                knob.OnMouseUp(new Point(-100, -10), left);
+
+                knob.OnMouseDown(new Point(100, 0), left);
+                knob.OnMouseMove(new Point(100, 0));
+                Assert.Equal(374, knob.InternalValue);
+            });
+        }
 
         [Fact]
         public void VuDemoSettingAnimatesTheMetersWithoutAnAmplifier()
