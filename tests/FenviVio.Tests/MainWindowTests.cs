@@ -132,6 +132,16 @@ namespace FenviVio.Tests
         {
             MainForm f = app.Form;
             Func<Form> entry = () => Application.OpenForms.OfType<ValueEntryForm>().FirstOrDefault();
+            // Types the text into the value entry form once it shows, and presses OK.
+            Action<string> answer = text =>
+            {
+                Assert.True(app.WaitFor(() => entry() != null));
+                app.Ui(() =>
+                {
+                    ((ValueEntryForm)entry()).tbxValue.Text = text;
+                    entry().AcceptButton.PerformClick();
+                });
+            };
             app.Ui(() => f.outputFaders[3].InternalValue = 100);
             app.Ui(() => Mouse("pbMain_MouseMove", f.outputFaders[3]));
             IAsyncResult doubleClick = f.BeginInvoke(new Action(() =>
@@ -139,12 +149,7 @@ namespace FenviVio.Tests
                 Mouse("pbMain_MouseDown", f.outputFaders[3]);
                 Mouse("pbMain_MouseDoubleClick", f.outputFaders[3], 0, 2);
             }));
-            Assert.True(app.WaitFor(() => entry() != null));
-            app.Ui(() =>
-            {
-                ((ValueEntryForm)entry()).tbxValue.Text = "-20";
-                entry().AcceptButton.PerformClick();
-            });
+            answer("-20");
             Assert.True(app.WaitFor(() => doubleClick.IsCompleted));
             Assert.Equal("-20.0", app.Ui(() => f.outputFaders[3].UserValue));
             // The press that opened the dialog no longer drags the fader.
@@ -154,12 +159,7 @@ namespace FenviVio.Tests
             RotoryKnob knob = f.inputFxEditor.eqGainBaseKnob;
             int before = app.Ui(() => knob.InternalValue);
             IAsyncResult launch = f.BeginInvoke(new Action(() => f.LaunchValueEntryForm(knob, null)));
-            Assert.True(app.WaitFor(() => entry() != null));
-            app.Ui(() =>
-            {
-                ((ValueEntryForm)entry()).tbxValue.Text = "loud";
-                entry().AcceptButton.PerformClick();
-            });
+            answer("loud");
             Assert.True(app.WaitFor(() => Application.OpenForms.Cast<Form>().Any(m => m.Text == "Invalid Value")));
             app.Ui(() => Application.OpenForms.Cast<Form>().First(m => m.Text == "Invalid Value").Close());
             Assert.True(app.WaitFor(() => launch.IsCompleted));
@@ -169,12 +169,7 @@ namespace FenviVio.Tests
             foreach (RotoryKnob gain in new[] { f.inputFxEditor.eqGainBaseKnob, f.outputFxEditor.eqGainBaseKnob })
             {
                 launch = f.BeginInvoke(new Action(() => f.LaunchValueEntryForm(gain, null)));
-                Assert.True(app.WaitFor(() => entry() != null));
-                app.Ui(() =>
-                {
-                    ((ValueEntryForm)entry()).tbxValue.Text = "-1";
-                    entry().AcceptButton.PerformClick();
-                });
+                answer("-1");
                 Assert.True(app.WaitFor(() => launch.IsCompleted));
                 Assert.Equal(-10, app.Ui(() => gain.DeviceValue));
             }
