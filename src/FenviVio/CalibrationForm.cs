@@ -974,8 +974,8 @@ namespace FenviVio
         {
             // The result is a knob position, not a dB value. For example -120 gives -12.0, which
             // gives position 500.
-            double ddb = ((double)dval / 10.0);
-            return (int)UserValueToIntDbFS(ddb.ToString());
+            double ddb = dval / 10.0;
+            return UserValueToIntDbFS(ddb.ToString());
         }
 
         private string CalFreqToUserValue(int ival)
@@ -987,7 +987,7 @@ namespace FenviVio
             // convert 5000 to 5K, etc.
             string pat = calFreq[ival].ToString();
             if (pat.Length > 4)
-                return ((double)calFreq[ival] / 1000.0).ToString("#.##") + 'K';
+                return (calFreq[ival] / 1000.0).ToString("#.##") + 'K';
 
             return calFreq[ival].ToString();
         }
@@ -1040,8 +1040,8 @@ namespace FenviVio
             if (boundary.IsEmpty)
                 return;
 
-            float factorX = (float)pbMain.ClientRectangle.Width / (float)boundary.Width;
-            float factorY = (float)pbMain.ClientRectangle.Height / (float)boundary.Height;
+            float factorX = (float)pbMain.ClientRectangle.Width / boundary.Width;
+            float factorY = (float)pbMain.ClientRectangle.Height / boundary.Height;
 
             // The smaller factor is used so the whole boundary fits. For example a 517 x 464
             // canvas and a 1340 x 1240 boundary give factorY = 0.374, and X is offset by (517 -

@@ -429,7 +429,7 @@ namespace FenviVio {
         }
 
         public Point ClientToLogical(Point client) {
-            return new Point((int)(((float)(client.X - pageOffset.X) / pageScale) + 0.5f), (int)(((float)(client.Y - pageOffset.Y) / pageScale) + 0.5f));
+            return new Point((int)((client.X - pageOffset.X) / pageScale + 0.5f), (int)((client.Y - pageOffset.Y) / pageScale + 0.5f));
         }
 
         public Rectangle ClientToLogical(Rectangle client) {
@@ -439,7 +439,7 @@ namespace FenviVio {
         }
 
         public Point LogicalToClient(Point logical) {
-            return new Point((int)(((float)logical.X * pageScale) + pageOffset.X + 0.5), (int)(((float)logical.Y * pageScale) + pageOffset.Y + 0.5));
+            return new Point((int)(logical.X * pageScale + pageOffset.X + 0.5), (int)(logical.Y * pageScale + pageOffset.Y + 0.5));
         }
 
         public Rectangle LogicalToClient(Rectangle logical) {
@@ -449,7 +449,7 @@ namespace FenviVio {
         }
 
         public PointF PageOffsetFromCL(Point client, Point logical) {
-            return new PointF((float)client.X - (float)((float)logical.X * pageScale), (float)client.Y - (float)((float)logical.Y * pageScale));
+            return new PointF(client.X - logical.X * pageScale, client.Y - logical.Y * pageScale);
         }
 
         public Size ClientDeltaToLogicalDelta(Point a, Point b) {

@@ -276,7 +276,7 @@ namespace FenviVio
                             new MixerControl.dXlateFromDeviceValue(this.ConsumerTrimGainFromDeviceValue);
                         trimGainKnob.SetRange(-480, 1560);
                     }
-                    trimGainKnob.InternalValue = trimValues[(int)currentIndex];
+                    trimGainKnob.InternalValue = trimValues[currentIndex];
                     trimGainKnob.Visible = true;
                 }
             }
@@ -293,7 +293,7 @@ namespace FenviVio
             }
             // This runs for every input, so the knob holds trimValues[currentIndex] even while it
             // is hidden.
-            trimGainKnob.InternalValue = trimValues[(int)currentIndex];       
+            trimGainKnob.InternalValue = trimValues[currentIndex];       
             MainForm.suppressOutgoingCommMessages--;
         }
 
@@ -545,8 +545,8 @@ namespace FenviVio
         {
             // Example: with pageScale 0.5 and pageOffset (10, 0), client (110, 50) → logical (200,
             // 100). Adding 0.5 before the cast rounds non-negative results to the nearest integer.
-            return new Point((int)(((float)(client.X - pageOffset.X) / pageScale) + 0.5f),
-                             (int)(((float)(client.Y - pageOffset.Y) / pageScale) + 0.5f));
+            return new Point((int)((client.X - pageOffset.X) / pageScale + 0.5f),
+                             (int)((client.Y - pageOffset.Y) / pageScale + 0.5f));
         }
 
         public Rectangle ClientToLogical(Rectangle client)
@@ -558,8 +558,8 @@ namespace FenviVio
 
         public Point LogicalToClient(Point logical)
         {
-            return new Point((int)(((float)logical.X * pageScale + pageOffset.X) + 0.5), 
-                (int)(((float)logical.Y * pageScale + pageOffset.Y) + 0.5));
+            return new Point((int)(logical.X * pageScale + pageOffset.X + 0.5), 
+                (int)(logical.Y * pageScale + pageOffset.Y + 0.5));
         }
 
         public Rectangle LogicalToClient(Rectangle logical)
@@ -572,8 +572,8 @@ namespace FenviVio
         public PointF PageOffsetFromCL(Point client, Point logical)
         {
             // This solves client = logical * pageScale + offset for offset.
-            return new PointF((float)client.X - (float)logical.X * pageScale, 
-                (float)client.Y - (float)logical.Y * pageScale);
+            return new PointF(client.X - logical.X * pageScale, 
+                client.Y - logical.Y * pageScale);
         }
 
         public Size ClientDeltaToLogicalDelta(Point a, Point b)
@@ -771,8 +771,8 @@ namespace FenviVio
             {
                 return;
             }
-            float hRatio = (float)pbMain.ClientRectangle.Width / (float)boundary.Width;
-            float vRatio = (float)pbMain.ClientRectangle.Height / (float)boundary.Height;
+            float hRatio = (float)pbMain.ClientRectangle.Width / boundary.Width;
+            float vRatio = (float)pbMain.ClientRectangle.Height / boundary.Height;
             // The smaller ratio wins so the whole boundary fits, centred along the other axis.
             // With the 257 x 261 designer size and a 480 x 500 boundary, hRatio is 0.535 and
             // vRatio 0.522. The scale is therefore 0.522 and the X offset is (257 − 250.6) / 2 ≈
@@ -780,13 +780,13 @@ namespace FenviVio
             if (hRatio < vRatio)
             {
                 pageOffset.X = 0;
-                pageOffset.Y = (pbMain.ClientRectangle.Height - (float)boundary.Height * hRatio) / 2.0f;
+                pageOffset.Y = (pbMain.ClientRectangle.Height - boundary.Height * hRatio) / 2.0f;
                 pageScale = hRatio;
             }
             else
             {
                 pageOffset.Y = 0;
-                pageOffset.X = (pbMain.ClientRectangle.Width - (float)boundary.Width * vRatio) / 2.0f;
+                pageOffset.X = (pbMain.ClientRectangle.Width - boundary.Width * vRatio) / 2.0f;
                 pageScale = vRatio;
             }
             pbMain.Invalidate();

@@ -435,33 +435,33 @@ namespace FenviVio
                         break;
 
                     case "staamp":
-                        ampStatus((uint)Convert.ToUInt32(msg.values));
+                        ampStatus(Convert.ToUInt32(msg.values));
                         break;
 
                     case "looptest":
                         operand = HexToInt(msg.channels[0]);
                         if (operand == 1)
-                            ampLoopATestResult = (int)Convert.ToInt32(msg.values);
+                            ampLoopATestResult = Convert.ToInt32(msg.values);
                         else
-                            ampLoopBTestResult = (int)Convert.ToInt32(msg.values);
+                            ampLoopBTestResult = Convert.ToInt32(msg.values);
                         break;
                     case "statempamp1":
-                        amp1Temperature = (int)Convert.ToInt32(msg.values);
+                        amp1Temperature = Convert.ToInt32(msg.values);
                         break;
 
                     case "statempamp2":
-                        amp2Temperature = (int)Convert.ToInt32(msg.values);
+                        amp2Temperature = Convert.ToInt32(msg.values);
                         break;
 
                     case "statempcodec":
-                        ampTemperature = (int)Convert.ToInt32(msg.values);
+                        ampTemperature = Convert.ToInt32(msg.values);
                         break;
 
                     case "itype":
                         for (int i = 0; i < msg.channels.Length; i++)
                         {
                             operand = HexToInt(msg.channels[i]) - 1;
-                            int value = (int)Convert.ToInt32(msg.values);
+                            int value = Convert.ToInt32(msg.values);
 
                             int prevType = ampState.inputTrimTypes[operand];
                             ampState.inputTrimTypes[operand] = value;
@@ -537,19 +537,19 @@ namespace FenviVio
                             operand = HexToInt(msg.channels[i]) - 1;
 
                             if (inputTrimEditor.Displayed(operand))
-                                inputTrimEditor.trimGainKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                inputTrimEditor.trimGainKnob.DeviceValue = Convert.ToInt32(msg.values);
                             else
                             {
                                 switch (ampState.inputTrimTypes[operand])
                                 {
                                     case 0:     // Mic
-                                        ampState.inputTrimValues[operand] = inputTrimEditor.MicTrimGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                        ampState.inputTrimValues[operand] = inputTrimEditor.MicTrimGainFromDeviceValue(Convert.ToInt32(msg.values));
                                         break;
                                     case 1:     // Pro Line
-                                        ampState.inputTrimValues[operand] = inputTrimEditor.ProTrimGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                        ampState.inputTrimValues[operand] = inputTrimEditor.ProTrimGainFromDeviceValue(Convert.ToInt32(msg.values));
                                         break;
                                     case 3:     // Consumer Line
-                                        ampState.inputTrimValues[operand] = inputTrimEditor.ConsumerTrimGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                        ampState.inputTrimValues[operand] = inputTrimEditor.ConsumerTrimGainFromDeviceValue(Convert.ToInt32(msg.values));
                                         break;
                                 }
                             }
@@ -560,14 +560,14 @@ namespace FenviVio
                         if (msg.channels == "")
                         {
                             for (int i = 0; i < INPUT_COUNT; i++)
-                                this.inputFaders[i].DeviceValue = (int)Convert.ToInt32(msg.values);
+                                this.inputFaders[i].DeviceValue = Convert.ToInt32(msg.values);
                         }
                         else
                         {
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 operand = HexToInt(msg.channels[i]) - 1;
-                                this.inputFaders[operand].DeviceValue = (int)Convert.ToInt32(msg.values);
+                                this.inputFaders[operand].DeviceValue = Convert.ToInt32(msg.values);
                             }
                         }
                         break;
@@ -594,9 +594,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqFreqBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqFreqBase = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqFreqBase = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -604,9 +604,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqFreqBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqBase = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqBase = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -617,9 +617,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqFreqMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqFreqMid1 = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqFreqMid1 = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -627,9 +627,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqFreqMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMid1 = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMid1 = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -640,9 +640,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqFreqTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqFreqTreble = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqFreqTreble = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -650,9 +650,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqFreqTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqFreqTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqTreble = inputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqTreble = inputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -663,9 +663,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqGainBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqGainBase = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqGainBase = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -673,9 +673,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqGainBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainBase = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainBase = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -686,9 +686,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqGainMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqGainMid1 = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqGainMid1 = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -696,9 +696,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqGainMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMid1 = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMid1 = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -709,9 +709,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.eqGainTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].eqGainTreble = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].eqGainTreble = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -719,9 +719,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.eqGainTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.eqGainTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainTreble = inputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].eqGainTreble = inputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -732,9 +732,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.compThresholdKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compThresholdKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].compThreshold = DeviceValueToDb((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].compThreshold = DeviceValueToDb(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -742,9 +742,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.compThresholdKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compThresholdKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compThreshold = DeviceValueToDb((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compThreshold = DeviceValueToDb(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -755,9 +755,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.compRatioKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compRatioKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].compRatio = inputFxEditor.CompRatioFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].compRatio = inputFxEditor.CompRatioFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -765,9 +765,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.compRatioKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compRatioKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compRatio = inputFxEditor.CompRatioFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compRatio = inputFxEditor.CompRatioFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -778,9 +778,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.compAttackKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compAttackKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].compAttack = inputFxEditor.CompAttackFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].compAttack = inputFxEditor.CompAttackFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -788,9 +788,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.compAttackKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compAttackKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compAttack = inputFxEditor.CompAttackFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compAttack = inputFxEditor.CompAttackFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -801,9 +801,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.compReleaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compReleaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].compRelease = inputFxEditor.CompReleaseFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].compRelease = inputFxEditor.CompReleaseFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -811,9 +811,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.compReleaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compReleaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compRelease = inputFxEditor.CompReleaseFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compRelease = inputFxEditor.CompReleaseFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -824,9 +824,9 @@ namespace FenviVio
                             for (int i = 0; i < INPUT_COUNT; i++)
                             {
                                 if (inputFxEditor.Displayed(i))
-                                    inputFxEditor.compMakeupKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compMakeupKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[i].compMakeup = inputFxEditor.CompMakeupFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[i].compMakeup = inputFxEditor.CompMakeupFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -834,9 +834,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (inputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    inputFxEditor.compMakeupKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    inputFxEditor.compMakeupKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compMakeup = inputFxEditor.CompMakeupFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.inputFxControls[HexToInt(msg.channels[i]) - 1].compMakeup = inputFxEditor.CompMakeupFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -912,14 +912,14 @@ namespace FenviVio
                         if (msg.channels == "")
                         {
                             for (int i = 0; i < OUTPUT_COUNT; i++)
-                                this.outputFaders[i].DeviceValue = (int)Convert.ToInt32(msg.values);
+                                this.outputFaders[i].DeviceValue = Convert.ToInt32(msg.values);
                         }
                         else
                         {
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 operand = HexToInt(msg.channels[i]) - 1;
-                                this.outputFaders[operand].DeviceValue = (int)Convert.ToInt32(msg.values);
+                                this.outputFaders[operand].DeviceValue = Convert.ToInt32(msg.values);
                             }
                         }
                         break;
@@ -946,9 +946,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqFreqBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqFreqBase = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqFreqBase = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -956,9 +956,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqFreqBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqBase = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqBase = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -969,9 +969,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqFreqMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqFreqMid1 = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqFreqMid1 = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -979,9 +979,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqFreqMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMid1 = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMid1 = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -992,9 +992,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqFreqTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqFreqTreble = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqFreqTreble = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1002,9 +1002,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqFreqTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqTreble = outputFxEditor.EqFreqFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqTreble = outputFxEditor.EqFreqFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1015,9 +1015,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqGainBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqGainBase = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqGainBase = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1025,9 +1025,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqGainBaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainBaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainBase = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainBase = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1038,9 +1038,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqGainMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqGainMid1 = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqGainMid1 = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1048,9 +1048,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqGainMidKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainMidKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMid1 = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMid1 = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1061,9 +1061,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqGainTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqGainTreble = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqGainTreble = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1071,9 +1071,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqGainTrebleKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainTrebleKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainTreble = outputFxEditor.EqGainFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainTreble = outputFxEditor.EqGainFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1084,9 +1084,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqFreqMetalCompKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqMetalCompKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqFreqMetalComp = outputFxEditor.EqFreqMcFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqFreqMetalComp = outputFxEditor.EqFreqMcFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1094,9 +1094,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqFreqMetalCompKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqFreqMetalCompKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMetalComp = outputFxEditor.EqFreqMcFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqFreqMetalComp = outputFxEditor.EqFreqMcFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1107,9 +1107,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.eqGainMetalCompKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainMetalCompKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].eqGainMetalComp = outputFxEditor.EqGainMcFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].eqGainMetalComp = outputFxEditor.EqGainMcFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1117,9 +1117,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.eqGainMetalCompKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.eqGainMetalCompKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMetalComp = outputFxEditor.EqGainMcFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].eqGainMetalComp = outputFxEditor.EqGainMcFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1130,9 +1130,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.agcHoldKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcHoldKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].agcHold = outputFxEditor.AgcHoldFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].agcHold = outputFxEditor.AgcHoldFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1140,9 +1140,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.agcHoldKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcHoldKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcHold = outputFxEditor.AgcHoldFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcHold = outputFxEditor.AgcHoldFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1153,9 +1153,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.agcAttackKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcAttackKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].agcAttack = outputFxEditor.AgcAttackFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].agcAttack = outputFxEditor.AgcAttackFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1163,9 +1163,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.agcAttackKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcAttackKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcAttack = outputFxEditor.AgcAttackFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcAttack = outputFxEditor.AgcAttackFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1176,9 +1176,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.agcReleaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcReleaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].agcRelease = outputFxEditor.AgcReleaseFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].agcRelease = outputFxEditor.AgcReleaseFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1186,9 +1186,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.agcReleaseKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcReleaseKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcRelease = outputFxEditor.AgcReleaseFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcRelease = outputFxEditor.AgcReleaseFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1199,9 +1199,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.agcAmountKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcAmountKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].agcAmount = outputFxEditor.AgcAmountFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].agcAmount = outputFxEditor.AgcAmountFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1209,9 +1209,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.agcAmountKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.agcAmountKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcAmount = outputFxEditor.AgcAmountFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcAmount = outputFxEditor.AgcAmountFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -1224,7 +1224,7 @@ namespace FenviVio
                                 if (outputFxEditor.Displayed(i))
                                     outputFxEditor.presetButtons[Convert.ToInt32(msg.values)].DeviceValue = 1;
                                 else
-                                    ampState.outputFxControls[i].agcPreset = (int)Convert.ToInt32(msg.values);
+                                    ampState.outputFxControls[i].agcPreset = Convert.ToInt32(msg.values);
                             }
                         }
                         else
@@ -1234,7 +1234,7 @@ namespace FenviVio
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
                                     outputFxEditor.presetButtons[Convert.ToInt32(msg.values)].DeviceValue = 1;
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcPreset = (int)Convert.ToInt32(msg.values);
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].agcPreset = Convert.ToInt32(msg.values);
                             }
                         }
                         break;
@@ -1291,9 +1291,9 @@ namespace FenviVio
                             for (int i = 0; i < OUTPUT_COUNT; i++)
                             {
                                 if (outputFxEditor.Displayed(i))
-                                    outputFxEditor.delayKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.delayKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[i].delay = outputFxEditor.OutputDelayFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[i].delay = outputFxEditor.OutputDelayFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         else
@@ -1301,9 +1301,9 @@ namespace FenviVio
                             for (int i = 0; i < msg.channels.Length; i++)
                             {
                                 if (outputFxEditor.Displayed(HexToInt(msg.channels[i]) - 1))
-                                    outputFxEditor.delayKnob.DeviceValue = (int)Convert.ToInt32(msg.values);
+                                    outputFxEditor.delayKnob.DeviceValue = Convert.ToInt32(msg.values);
                                 else
-                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].delay = outputFxEditor.OutputDelayFromDeviceValue((int)Convert.ToInt32(msg.values));
+                                    ampState.outputFxControls[HexToInt(msg.channels[i]) - 1].delay = outputFxEditor.OutputDelayFromDeviceValue(Convert.ToInt32(msg.values));
                             }
                         }
                         break;
@@ -2869,7 +2869,7 @@ private void BuildInputVuMeters(int inputCount)
                 }
                 else
                 {
-                    num = (double)5.20833333;
+                    num = 5.20833333;
                     offset = 500;
                 }
 
@@ -3484,8 +3484,8 @@ private void BuildInputVuMeters(int inputCount)
             else
                 Console.WriteLine("Serial interface incorrect response size to version command");
 
-            MajorRev = (byte)(Convert.ToByte(new string(majorRevChars)));
-            MinorRev = (byte)(Convert.ToByte(new string(minorRevChars)));
+            MajorRev = Convert.ToByte(new string(majorRevChars));
+            MinorRev = Convert.ToByte(new string(minorRevChars));
         }
 
         internal Point LocateChildWindow(Form child, MixerControl control, PictureBox pb)

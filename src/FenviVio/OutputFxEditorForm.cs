@@ -142,7 +142,7 @@ namespace FenviVio
                     rk.XlateToUserValue = EqFreqToUserValue;
                     rk.XlateFromUserValue = EqFreqFromUserValue;
                     rk.XlateToDeviceValue = delegate(int ival)
-                    { return eqFreq[(int)(ival / 20)]; };
+                    { return eqFreq[ival / 20]; };
                     rk.XlateFromDeviceValue = EqFreqFromDeviceValue;
                 }
                 if (i.Name.Contains("eqGain"))
@@ -781,8 +781,8 @@ namespace FenviVio
         {
             // The added 0.5 rounds to the nearest unit for positive results. For example, with
             // scale 0.5 and offset 10, client 110 maps to logical 200.
-            return new Point((int)((float)(client.X - this.pageOffset.X) / this.pageScale + 0.5f),
-                (int)((float)(client.Y - this.pageOffset.Y) / this.pageScale + 0.5f));
+            return new Point((int)((client.X - this.pageOffset.X) / this.pageScale + 0.5f),
+                (int)((client.Y - this.pageOffset.Y) / this.pageScale + 0.5f));
         }
 
         public Rectangle ClientToLogical(Rectangle client)
@@ -875,7 +875,7 @@ namespace FenviVio
             // 20000 as "20K", while 8000 stays "8000".
             if (s.Length > 4)
             {
-                return (((float)eqFreq[ival]) / 1000).ToString("#.##") + "K";
+                return ((float)eqFreq[ival] / 1000).ToString("#.##") + "K";
             }
             return eqFreq[ival].ToString();
         }
@@ -1089,18 +1089,18 @@ namespace FenviVio
         {
             if (this.boundary.IsEmpty) return;
             float xScale, yScale;
-            xScale = (float)this.pbMain.ClientRectangle.Width / (float)this.boundary.Width;
-            yScale = (float)this.pbMain.ClientRectangle.Height / (float)this.boundary.Height;
+            xScale = (float)this.pbMain.ClientRectangle.Width / this.boundary.Width;
+            yScale = (float)this.pbMain.ClientRectangle.Height / this.boundary.Height;
             if (xScale < yScale)
             {   // width fills output fill
                 pageOffset.X = 0;
-                pageOffset.Y = ((float)this.pbMain.ClientRectangle.Height - (this.boundary.Height * xScale)) / 2;
+                pageOffset.Y = (this.pbMain.ClientRectangle.Height - this.boundary.Height * xScale) / 2;
                 pageScale = xScale;
             }
             else
             {   // height fills output fill
                 pageOffset.Y = 0;
-                pageOffset.X = ((float)this.pbMain.ClientRectangle.Width - (this.boundary.Width * yScale)) / 2;
+                pageOffset.X = (this.pbMain.ClientRectangle.Width - this.boundary.Width * yScale) / 2;
                 pageScale = yScale;
             }
             this.pbMain.Invalidate();       
