@@ -171,8 +171,7 @@ namespace FenviVio
             calVolumeOffsetKnob.XlateToDeviceValue = (int ival) =>
             {
               //convert user value to device offset dB.
-              int offset = ((int) (Convert.ToDouble(calVolumeOffsetKnob.XlateToUserValue(ival)) * 2.0))*5;
-              return offset;
+              return ((int) (Convert.ToDouble(calVolumeOffsetKnob.XlateToUserValue(ival)) * 2.0))*5;
             }; 
 
             calVolumeOffsetKnob.XlateFromDeviceValue = new MixerControl.dXlateFromDeviceValue(VolGainFromDeviceValue);
@@ -858,12 +857,10 @@ namespace FenviVio
                 // which XlateToUserValue turns back into 1.0, and -1.0 gives -100.
                 double db = Convert.ToDouble(uval);
                 db += Math.Sign(db) * 0.25;
-                int converted_db = (int)((db * 80.0));
-                return converted_db;
+                return (int)(db * 80.0);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
                 throw new Exception("Valid range is -6 to +6");
             }
         }
@@ -873,8 +870,7 @@ namespace FenviVio
             // The device value is in tenths of a dB and the result is in knob units of 1/80 dB.
             // For example 60 gives 6.0 dB, which gives 480.
             double db = Convert.ToDouble(ival) / 10;
-            int converted_db = (int)((db * 40 * 2));
-            return converted_db;
+            return (int)(db * 40 * 2);
         }
 
         internal string IntDbFsToUserValue(int x)
@@ -904,10 +900,7 @@ namespace FenviVio
                 b = -192;
             }
 
-            string str = ((int)(m * x + b) / 2.0)
-                .ToString("0.0");
-
-            return str;
+            return ((int)(m * x + b) / 2.0).ToString("0.0");
         }
 
         internal int UserValueToIntDbFS(string input)
@@ -1014,9 +1007,8 @@ namespace FenviVio
                 }
                 return closestIndex * FREQ_KNOB_SCALING;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
                 throw new Exception("Valid range is 20 to 20000");
             }
         }

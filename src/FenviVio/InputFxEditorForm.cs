@@ -478,8 +478,7 @@ namespace FenviVio {
                     }
                 }
                 return (index * 20);
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is 20 to 20000");
             }
         }
@@ -495,8 +494,7 @@ namespace FenviVio {
                 double dval = Convert.ToDouble(uval);
                 dval += Math.Sign(dval) * 0.25;
                 return (int)(dval * 40);
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is -12 to +12");
             }
         }
@@ -510,8 +508,7 @@ namespace FenviVio {
             try {
                 double d = Convert.ToDouble(uval);
                 return (int)(d * 100);
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is 1.0 to 10.0");
             }
         }
@@ -520,8 +517,7 @@ namespace FenviVio {
             try {
                 int ival = Convert.ToInt32(uval);
                 return (ival / 2 * 4);
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is 2 to 500");
             }
         }
@@ -535,8 +531,7 @@ namespace FenviVio {
             try {
                 int ival = Convert.ToInt32(uval);
                 return ((ival / 10) * 10 / 2);
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is 10 to 2500");
             }
         }
@@ -545,8 +540,7 @@ namespace FenviVio {
             try {
                 double d = Convert.ToDouble(uval);
                 return ((int)(d * 20));
-            } catch (Exception e) {
-                string message = e.Message;
+            } catch (Exception) {
                 throw new Exception("Valid range is 10 to 2500");
             }
         }

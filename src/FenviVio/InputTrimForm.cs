@@ -659,9 +659,8 @@ namespace FenviVio
                 double dbl = Convert.ToDouble(uval);
                 return (int)(dbl * 40);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                String s = ex.Message;
                 throw new Exception("Valid range is +9 to +60");
             }
         }
@@ -703,9 +702,8 @@ namespace FenviVio
                 double dbl = Convert.ToDouble(uval);
                 return (int)(dbl * 80);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                String s = ex.Message;
                 throw new Exception("Valid range is -6 to +6");
             }
         }
@@ -743,9 +741,8 @@ namespace FenviVio
                 double dbl = Convert.ToDouble(uval);
                 return (int)(dbl * 40);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                String s = ex.Message;
                 throw new Exception("Valid range is -12 to +39");
             }
         }

@@ -1608,10 +1608,8 @@ namespace FenviVio
             }
             catch (Exception e1)
             {
-                Type type = typeof(IOException);
-                if (type.IsInstanceOfType(e1))
+                if (e1 is IOException)
                 {
-                    IOException ioe = (IOException)e1;
                     SetStatusLabel("stsTxMessage", "Amp Interface Error", Color.FromArgb(255, 0, 0));
                     Amp_Disconnect();
                 }
@@ -2279,8 +2277,7 @@ private void BuildInputVuMeters(int inputCount)
             mainVuB.Yoffset = -12;
 
             SolidBrush whiteBrush = new SolidBrush(Color.Black);
-            Pen whitePen = new Pen(Color.LightGray, 5);
-            whitePen = new Pen(Color.Black, 5);
+            Pen whitePen = new Pen(Color.Black, 5);
             Bitmap bmp = new Bitmap(500, 120);
 
             mainStatusMessages = new MixerLabel();
@@ -2846,7 +2843,6 @@ private void BuildInputVuMeters(int inputCount)
             if (input.Contains("i") || input.Contains("n"))
                 return 0;
 
-            double tval;	// temp val
             try
             {
                 double num, offset;
@@ -2873,8 +2869,7 @@ private void BuildInputVuMeters(int inputCount)
                     offset = 500;
                 }
 
-                tval = ((int)((num * decCvt) + offset));	// get whole value
-                return (int)tval;	// get whole part
+                return (int)((num * decCvt) + offset);	// get whole part
             }
             catch (Exception)
             {
@@ -2923,9 +2918,8 @@ private void BuildInputVuMeters(int inputCount)
                 retVal = retVal.Clamp(0, 24);
                 return retVal;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 return 0;
             }
         }

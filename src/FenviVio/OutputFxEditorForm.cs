@@ -902,9 +902,8 @@ namespace FenviVio
                 }
                 return retVal * 20;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 20 to 20000");
             }
         }
@@ -929,9 +928,8 @@ namespace FenviVio
             {
                 return (Convert.ToInt32(uval) - 1000) / 10;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 1000 to 9000");
             }
         }
@@ -946,9 +944,8 @@ namespace FenviVio
                 d += Math.Sign(d) * 0.25;
                 return (int)(d * 20 * 2);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is -12 to +12");
             }
         }
@@ -961,9 +958,8 @@ namespace FenviVio
                 d += 0.25;
                 return (int)(d * 20 * 2 * 2);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 0 to +12");
             }
         }
@@ -988,9 +984,8 @@ namespace FenviVio
                 int i = Convert.ToInt32(uval);
                 return i * 100;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 0 to 10");
             }
 
@@ -1008,9 +1003,8 @@ namespace FenviVio
                 int i = Convert.ToInt32(uval);
                 return i * 10;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 1 to 180");
             }
         }
@@ -1028,9 +1022,8 @@ namespace FenviVio
                 // For example, 0.5 becomes 500, which is 5 device units.
                 return (int)(d * 100.0 * 10);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 0.1 to 1.5 seconds");
             }
         }
@@ -1048,9 +1041,8 @@ namespace FenviVio
                 // For example, 1.5 becomes 300, which is 3 device units.
                 return (int)(d * 100.0 * 2);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 0.5 to 3.5 seconds");
             }
         }
@@ -1067,9 +1059,8 @@ namespace FenviVio
                 int i = Convert.ToInt32(uval);
                 return (int)(i * 10.0);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
                 throw new Exception("Valid range is 0 to 165ms");
             }
         }

@@ -889,7 +889,7 @@ namespace FenviVio
             catch (Exception ex)
             {
                 // UsbExceptions pass through unchanged, and any other exception is wrapped once.
-                if(typeof(UsbException).IsInstanceOfType(ex))
+                if (ex is UsbException)
                 {
                     throw ex;
                 }
@@ -925,17 +925,11 @@ namespace FenviVio
             // Using the device's HID handle (returned by CreateFile), use
             // HidD_GetPreparsedData to obtain a buffer of device capabilities.
 
-            // Create an an array of bytes for the hidReportParts output array.
-
-            Byte[] myHidReportParts = new Byte[30];
-
             IntPtr unmanagedByteArray = new IntPtr();
 
             try
             {
                 Api.HidD_GetPreparsedData(hidHandle, ref unmanagedByteArray);
-
-                Convert.ToBase64String(myHidReportParts);
 
                 // Use HidP_GetCaps to get the device's capabilities from the returned array.
 
@@ -978,7 +972,6 @@ namespace FenviVio
         }
         public UsbException(string Message, Exception innerException) : base(Message, innerException)
         {
-            string appPath = String.Format("{0} - {1}", Message, innerException.Message);
         }
     }
 }
