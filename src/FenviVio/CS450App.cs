@@ -192,11 +192,11 @@ namespace FenviVio
 					parent.inputKnobs[i,j].InternalValue = inputKnobs[i,j];
 			}
 
-			int[] temptt = new int[7];
-			int[] tempvv = new int[7];
+			int[] savedTrimTypes = new int[7];
+			int[] savedTrimValues = new int[7];
 
-			inputTrimTypes.CopyTo(temptt, 0);
-			inputTrimValues.CopyTo(tempvv, 0);
+			inputTrimTypes.CopyTo(savedTrimTypes, 0);
+			inputTrimValues.CopyTo(savedTrimValues, 0);
 
 			for (int i = 0; i < 7; i++)
 			{
@@ -209,8 +209,8 @@ namespace FenviVio
 				parent.inputVuMeters[i].redThreshold = inputVuRedThreshold;
 				parent.inputUserNames[i].Name = inputUserNames[i];
 			}
-			temptt.CopyTo(inputTrimTypes, 0);
-			tempvv.CopyTo(inputTrimValues, 0);
+			savedTrimTypes.CopyTo(inputTrimTypes, 0);
+			savedTrimValues.CopyTo(inputTrimValues, 0);
 			VuMeter.persistence = inputVuPersistence;
 			for (int i = 0; i < 3; i++)
 			{

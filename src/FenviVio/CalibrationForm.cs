@@ -87,7 +87,7 @@ namespace FenviVio
             LoadBitmapResources();
             // This must run after the parent is set and the bitmaps are loaded, because the
             // controls take images and pens from both.
-            BuildHereticControls();
+            BuildMixerControls();
         }
 
         private void LoadBitmapResources()
@@ -100,7 +100,7 @@ namespace FenviVio
             illumReadoutBmp = new Bitmap(assy.GetManifestResourceStream("PLADL210.Resources.IllumReadout1x38.bmp"));
         }
 
-        private void BuildHereticControls()
+        private void BuildMixerControls()
         {
             //
             // Output amplifier controls
@@ -193,7 +193,7 @@ namespace FenviVio
             calFrequencyKnob.AdjustType = ControlAdjustType.Vertical;
             calFrequencyKnob.SetTick(RotoryKnob.eTickStyle.Triangle, 0.34f, 0.43f);
             calFrequencyKnob.XlateToUserValue = new MixerControl.dXlateToUserValue(CalFreqToUserValue);
-            calFrequencyKnob.XlateFromUserValue = new MixerControl.dXlateFromUserValue(CalFregFromUserValue);
+            calFrequencyKnob.XlateFromUserValue = new MixerControl.dXlateFromUserValue(CalFreqFromUserValue);
             calFrequencyKnob.XlateToDeviceValue = (int ival) =>
             {
                 return CalibrationForm.calFreq[ival / FREQ_KNOB_SCALING];
@@ -261,18 +261,18 @@ namespace FenviVio
 
         internal bool Displayed()
         {
-            bool Visable = false;
+            bool displayed = false;
             // When called off the UI thread, the check runs again on the UI thread and its result
             // is returned through the captured variable; a form with no handle is not shown.
             if (InvokeRequired && IsHandleCreated)
             {
                 this.Invoke(new MethodInvoker(delegate
                 {
-                    Visable = Displayed();
+                    displayed = Displayed();
                 }));
             }
-            else if (Visible) Visable = true;
-            return Visable;
+            else if (Visible) displayed = true;
+            return displayed;
         }
 
         //Future 
@@ -985,7 +985,7 @@ namespace FenviVio
             return calFreq[ival].ToString();
         }
 
-        private int CalFregFromUserValue(string uval)
+        private int CalFreqFromUserValue(string uval)
         {
             try
             {

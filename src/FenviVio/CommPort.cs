@@ -90,15 +90,15 @@ namespace FenviVio
         internal override void GetCommand(string channels, string item)
             {
             // Get frames carry no value: channels "1" item "gain" gives "=g1@gain!".
-            string txQueue = "=" + "g" + channels;
-            if (channels != "") txQueue += "@";
-            txQueue += item + '!';
+            string cmd = "=" + "g" + channels;
+            if (channels != "") cmd += "@";
+            cmd += item + '!';
 
             if (serialPort.IsOpen)
                 {
-                while (serialPort.WriteBufferSize - serialPort.BytesToWrite < txQueue.Length)
+                while (serialPort.WriteBufferSize - serialPort.BytesToWrite < cmd.Length)
                     { Thread.Sleep(10); }
-                try { serialPort.Write(txQueue); }
+                try { serialPort.Write(cmd); }
                 catch (TimeoutException)
                     {
                     parent.SetStatusLabel("stsTxMessage",
@@ -108,11 +108,11 @@ namespace FenviVio
                     }
                 }
 
-            parent.stsTxMessage.Text = txQueue;
+            parent.stsTxMessage.Text = cmd;
             }
 
         // ---------------------------------------------------------------------
-        // StateProccessor - called with each thread loop
+        // StateProcessor - called with each thread loop
         // ---------------------------------------------------------------------
         protected override void StateProcessor()
             {

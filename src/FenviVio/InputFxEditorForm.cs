@@ -54,7 +54,7 @@ namespace FenviVio {
             // Local code block
             // ------------------------------
             LoadBitmapResources();
-            BuildHereticControls();         // build input FX controls
+            BuildMixerControls();         // build input FX controls
         }
 
         // --------------------------------------------------------------------
@@ -70,9 +70,9 @@ namespace FenviVio {
         }
 
         // --------------------------------------------------------------------
-        // Heretic controls
+        // Mixer controls
         // --------------------------------------------------------------------
-        private void BuildHereticControls() {
+        private void BuildMixerControls() {
             foreach (FieldInfo f in this.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
                 if (f.FieldType == typeof(RotoryKnob)) {
                     RotoryKnob rk = (RotoryKnob)f.GetValue(this);
@@ -101,7 +101,7 @@ namespace FenviVio {
                     rk.DoubleClickEvent += new MixerControls.MixerControl.dDoubleClick(parent.LaunchValueEntryForm);
                 }
             }
-            // update the item strings for the heretic input FX controls
+            // update the item strings for the input FX controls
             eqFreqBaseKnob.Name = "Bass Freq";
             eqFreqBaseKnob.ItemString = "ieqfb";
             eqFreqMidKnob.Name = "Mid Freq";
@@ -210,13 +210,13 @@ namespace FenviVio {
         }
 
         internal bool Displayed(int Index) {
-            bool Visable = false;
+            bool displayed = false;
             if (this.InvokeRequired && this.IsHandleCreated) {
-                this.Invoke(new MethodInvoker(() => { Visable = Displayed(Index); }));
+                this.Invoke(new MethodInvoker(() => { displayed = Displayed(Index); }));
             } else {
-                if (this.Visible && Index == currentFxIndex) Visable = true;
+                if (this.Visible && Index == currentFxIndex) displayed = true;
             }
-            return (Visable);
+            return (displayed);
         }
 
         internal void LoadControlValues(object sender, AmpState.FxControlValues[] fxCtrlVals) {

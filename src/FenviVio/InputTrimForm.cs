@@ -54,10 +54,10 @@ namespace FenviVio
             // so it is attached here.
             InitializeComponent();
             pbMain.MouseWheel += new MouseEventHandler(pbMain_MouseWheel);
-            // Bitmaps must load first: BuildHereticControls adds them as button images, and the
+            // Bitmaps must load first: BuildMixerControls adds them as button images, and the
             // fields would still be null otherwise.
             LoadBitmapResources();
-            BuildHereticControls();
+            BuildMixerControls();
         }
 
         private void LoadBitmapResources()
@@ -79,7 +79,7 @@ namespace FenviVio
                 new Bitmap(a.GetManifestResourceStream("DORSALIN.Resources.SpeakerInput100Vrms.bmp"));
         }
 
-        private void BuildHereticControls()
+        private void BuildMixerControls()
         {
             // The three type buttons share one position on the partition and all start hidden.
             // LoadControlValues shows at most one of them for the selected input.
@@ -178,22 +178,22 @@ namespace FenviVio
         
         internal bool Displayed(int Index)
         {
-            bool Visible = false;
+            bool displayed = false;
             // This may be called from another thread. Invoke reruns it on the UI thread, where
             // Visible and currentIndex are read; a form with no handle is not shown.
             if (this.InvokeRequired && this.IsHandleCreated)
             {
                 MethodInvoker del = delegate()
                 {
-                    Visible = Displayed(Index);
+                    displayed = Displayed(Index);
                 };
                 this.Invoke(del);                
             }
             else if (this.Visible && (Index == currentIndex))
             {
-                Visible = true;
+                displayed = true;
             }
-            return Visible;
+            return displayed;
         }
 
         /// <summary>

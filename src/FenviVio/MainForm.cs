@@ -194,7 +194,7 @@ namespace FenviVio
 
             LoadEmbeddedResources();
 
-            BuildHereticControls();
+            BuildMixerControls();
 
             inputFxEditor = new InputFxEditorForm(this);
 
@@ -1486,7 +1486,7 @@ namespace FenviVio
             ampConnectedState = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.AmpConnectState.bmp"));
         }
 
-        private void BuildHereticControls()
+        private void BuildMixerControls()
         {
             BuildInputKnobs(INPUT_COUNT, OUTPUT_COUNT);
             BuildInput48VButtons(INPUT_COUNT);
@@ -2156,14 +2156,14 @@ private void BuildInputVuMeters(int inputCount)
 
             SolidBrush whiteBrush = new SolidBrush(Color.LightGray);
             SolidBrush blackBrush = new SolidBrush(Color.Black);
-            Pen whitePen = new Pen(Color.LightGray, 5);
+            Pen borderPen = new Pen(Color.LightGray, 5);
 
             for (int i = 0; i < inputCount; i++)
             {
                 var name = new MixerLabel();
                 name.Index = i;
                 name.ItemString = "iname";
-                name.BorderPen = whitePen;
+                name.BorderPen = borderPen;
                 name.TextFont = labelFontLg;
                 name.TextBrush = whiteBrush;
                 name.AddImage(labelBmp);
@@ -2175,14 +2175,14 @@ private void BuildInputVuMeters(int inputCount)
                 inputUserNames[i] = name;
             }
 
-            whitePen = new Pen(Color.Black, 5);
+            borderPen = new Pen(Color.Black, 5);
 
             for (int i = 0; i < outputCount; i++)
             {
                 var name = new MixerLabel();
                 name.Index = i;
                 name.ItemString = "oname";
-                name.BorderPen = whitePen;
+                name.BorderPen = borderPen;
                 name.TextFont = labelFontLg;
                 name.TextBrush = blackBrush;
                 name.AddImage(labelBmp);
@@ -2276,16 +2276,16 @@ private void BuildInputVuMeters(int inputCount)
             mainVuB.ClipThreshold = "12";
             mainVuB.Yoffset = -12;
 
-            SolidBrush whiteBrush = new SolidBrush(Color.Black);
-            Pen whitePen = new Pen(Color.Black, 5);
+            SolidBrush textBrush = new SolidBrush(Color.Black);
+            Pen borderPen = new Pen(Color.Black, 5);
             Bitmap bmp = new Bitmap(500, 120);
 
             mainStatusMessages = new MixerLabel();
             mainStatusMessages.Index = 0;
             mainStatusMessages.ItemString = "status";
-            mainStatusMessages.BorderPen = whitePen;
+            mainStatusMessages.BorderPen = borderPen;
             mainStatusMessages.TextFont = labelFontLg;
-            mainStatusMessages.TextBrush = whiteBrush;
+            mainStatusMessages.TextBrush = textBrush;
             mainStatusMessages.AddImage(bmp);
             mainStatusMessages.HasBorder = true;
             mainStatusMessages.SetRange(0, 1);

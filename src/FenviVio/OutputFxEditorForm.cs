@@ -84,7 +84,7 @@ namespace FenviVio
         }
 
         /// <summary>
-        /// The order matters: the bitmaps must be loaded before BuildHereticControls hands them to
+        /// The order matters: the bitmaps must be loaded before BuildMixerControls hands them to
         /// the buttons. MouseWheel is attached here because the designer code below does not wire
         /// it.
         /// </summary>
@@ -94,7 +94,7 @@ namespace FenviVio
             InitializeComponent();
             pbMain.MouseWheel += new MouseEventHandler(pbMain_MouseWheel);
             LoadBitmapResources();
-            BuildHereticControls();
+            BuildMixerControls();
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace FenviVio
         /// Builds every knob and button, then places them on the partition at logical coordinates.
         /// The partition's boundary later drives FitToCanvas.
         /// </summary>
-        private void BuildHereticControls()
+        private void BuildMixerControls()
         {
             // Reflection finds every non-public instance field of type RotoryKnob, and the
             // substring of the field name picks the conversions. Renaming an eqFreq or eqGain
@@ -403,21 +403,21 @@ namespace FenviVio
 
         /// <summary>
         /// Called from other threads. Invoke runs this same method on the UI thread and waits, so
-        /// Visable is set before it is returned.
+        /// displayed is set before it is returned.
         /// </summary>
         internal bool Displayed(int Index)
         {
-            bool Visable = false;
+            bool displayed = false;
             if (this.InvokeRequired && this.IsHandleCreated)
             {
                 this.Invoke(new MethodInvoker(delegate()
                 {
-                    Visable = Displayed(Index);
+                    displayed = Displayed(Index);
                 }));
             }
             else if (this.Visible && Index == this.currentFxIndex)
-                Visable = true;
-            return Visable;
+                displayed = true;
+            return displayed;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace FenviVio
         private const byte c_nFeatureReportFirmwareUpdate = 15;
         private const byte c_nFeatureReportCpuStatus = 16;
         private const byte c_nFeatureReportDsp1Status = 17;
-        private const byte c_nFeatureReportDsp2tatus = 18;
+        private const byte c_nFeatureReportDsp2Status = 18;
         /// <summary>
         /// Receive and transmit report IDs come in four sizes, each pairing with the
         /// c_nReportSerial*Size constant of the same suffix.
