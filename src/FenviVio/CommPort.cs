@@ -63,9 +63,9 @@ namespace FenviVio
             {
             // Frame is "=s", optional channels then '@', item, ':' value, '!'; channels "1" item
             // "gain" value 5 gives "=s1@gain:5!".
-            string cmd = "=" + "s" + channels;
+            string cmd = COMM_STX_CHAR + "s" + channels;
             if (channels != "") cmd += "@";
-            cmd += item + ":" + value + '!';
+            cmd += item + ":" + value + COMM_ETX_CHAR;
 
             if (serialPort.IsOpen)
                 {
@@ -90,9 +90,9 @@ namespace FenviVio
         internal override void GetCommand(string channels, string item)
             {
             // Get frames carry no value: channels "1" item "gain" gives "=g1@gain!".
-            string cmd = "=" + "g" + channels;
+            string cmd = COMM_STX_CHAR + "g" + channels;
             if (channels != "") cmd += "@";
-            cmd += item + '!';
+            cmd += item + COMM_ETX_CHAR;
 
             if (serialPort.IsOpen)
                 {
@@ -178,7 +178,7 @@ namespace FenviVio
                         {
                         // One character per loop pass keeps each state step short.
                         charRead = (char)serialPort.ReadChar();
-                        if (charRead == '=')
+                        if (charRead == COMM_STX_CHAR)
                             { State = eCommState.WaitForEtx; }
                         }
                 break;
@@ -196,7 +196,7 @@ namespace FenviVio
                     if (numRead > 0)
                         {
                         charRead = (char)serialPort.ReadChar();
-                        if(charRead == '!')
+                        if(charRead == COMM_ETX_CHAR)
                             {
                             // The payload excludes both '=' and '!'.
                             RxMessageCallback(rxQueue);

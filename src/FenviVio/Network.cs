@@ -59,13 +59,13 @@ namespace FenviVio
 
 		internal override void SetCommand(string channels, string item, string value)
 		{
-			string data = '=' + "s" + channels;
+			string data = COMM_STX_CHAR + "s" + channels;
 
 			// The '@' separator appears only when channels are given, so an empty channel list
 			// sends "=s<item>:<value>!".
 			if (channels != "") { data += '@'; }
 
-			data += item + ':' + value + '!';
+			data += item + ':' + value + COMM_ETX_CHAR;
 
 			try
 			{
@@ -99,11 +99,11 @@ namespace FenviVio
 
 		internal override void GetCommand(string channels, string item)
 		{
-			string data = '=' + "g" + channels;
+			string data = COMM_STX_CHAR + "g" + channels;
 
 			if (channels != "")	{ data += '@'; }
 
-			data += item + '!';
+			data += item + COMM_ETX_CHAR;
 
 			try
 			{
@@ -191,7 +191,7 @@ namespace FenviVio
 						{
 							char c = (char)tcpClient.GetStream().ReadByte();
 							// Any bytes before '=' are dropped. Only '=' starts a frame.
-							if (c == '=') { State = eCommState.WaitForEtx; }
+							if (c == COMM_STX_CHAR) { State = eCommState.WaitForEtx; }
 						}
 					}
 					catch (Exception e)
@@ -214,7 +214,7 @@ namespace FenviVio
 						if (tcpClient.Available > 0)
 						{
 							char c = (char)tcpClient.GetStream().ReadByte();
-							if (c == '!')
+							if (c == COMM_ETX_CHAR)
 							{
 								// The handler receives the payload without '=' and '!'.
 								RxMessageCallback(rxQueue);

@@ -133,7 +133,7 @@ namespace FenviVio
         /// </summary>
         internal override void SetCommand(string channels, string item, string value)
         {
-            string tmpCmd = "=s" + channels + (channels != "" ? "@" : "") + item + ":" + value + "!";
+            string tmpCmd = COMM_STX_CHAR + "s" + channels + (channels != "" ? "@" : "") + item + ":" + value + COMM_ETX_CHAR;
 
             if (IsOpen)
             {
@@ -197,7 +197,7 @@ namespace FenviVio
         /// </summary>
         internal override void GetCommand(string channels, string item)
         {
-            string tmpCmd = "=g" + channels + (channels != "" ? "@" : "") + item + "!";
+            string tmpCmd = COMM_STX_CHAR + "g" + channels + (channels != "" ? "@" : "") + item + COMM_ETX_CHAR;
 
             if (IsOpen)
             {
@@ -449,12 +449,12 @@ namespace FenviVio
 
             for (int i = 0; i < tmpData.Length; i++)
             {
-                if (tmpData[i] == '=')
+                if (tmpData[i] == COMM_STX_CHAR)
                 {
                     StxRecv = true;
                     rxQueue = string.Empty;
                 }
-                else if (tmpData[i] == '!' && StxRecv)
+                else if (tmpData[i] == COMM_ETX_CHAR && StxRecv)
                 {
                     RxMessageCallback(rxQueue);
                     rxQueue = string.Empty;
