@@ -25,7 +25,7 @@ namespace FenviVio
 		private string[] inputVuClipThresholds;
 		private int inputVuYellowThreshold, inputVuRedThreshold;
 		private int inputVuPersistence;
-		private ushort inputVuUpdateRate = 10;
+		private ushort inputVuUpdateRate = VuMeter.DEFAULT_UPDATE_RATE;
 		private string[] inputUserNames;
 		private int[] inputStereoButtons;
 		internal FxControlValues[] inputFxControls;
@@ -35,7 +35,7 @@ namespace FenviVio
 		private string[] outputVuClipThresholds;
 		private int outputVuYellowThreshold, outputVuRedThreshold;
 		private int outputVuPersistence;
-		private ushort outputVuUpdateRate = 10;
+		private ushort outputVuUpdateRate = VuMeter.DEFAULT_UPDATE_RATE;
 		private int[] outputMuteButtons;
 		private string[] outputUserNames;
 		private int[] outputStereoButtons;
@@ -52,18 +52,18 @@ namespace FenviVio
 		{
 			this.parent = parent;
 
-			inputTrimValues = new int[7];
-			inputTrimTypes = new int[7];
-			phantomPower = new int[7];
-			inputKnobs = new int[7,4];
-			input48vButtons = new int[7];
-			inputTypeButtons = new int[7];
-			inputMuteButtons = new int[7];
-			inputFaders = new int[7];
-			inputVuClipThresholds = new string[7];
-			inputUserNames = new string[7];
+			inputTrimValues = new int[MainForm.INPUT_COUNT];
+			inputTrimTypes = new int[MainForm.INPUT_COUNT];
+			phantomPower = new int[MainForm.INPUT_COUNT];
+			inputKnobs = new int[MainForm.INPUT_COUNT, MainForm.OUTPUT_COUNT];
+			input48vButtons = new int[MainForm.INPUT_COUNT];
+			inputTypeButtons = new int[MainForm.INPUT_COUNT];
+			inputMuteButtons = new int[MainForm.INPUT_COUNT];
+			inputFaders = new int[MainForm.INPUT_COUNT];
+			inputVuClipThresholds = new string[MainForm.INPUT_COUNT];
+			inputUserNames = new string[MainForm.INPUT_COUNT];
 			inputStereoButtons = new int[3];
-			inputFxControls = new FxControlValues[7];
+			inputFxControls = new FxControlValues[MainForm.INPUT_COUNT];
 
 			inputTrimTypes[0] = 0;
 			inputTrimTypes[1] = 0;
@@ -73,7 +73,7 @@ namespace FenviVio
 			inputTrimTypes[5] = 1;
 			inputTrimTypes[6] = 0;
 
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
 				inputTrimValues[i] = 0;
 				phantomPower[i] = 0;
@@ -82,18 +82,18 @@ namespace FenviVio
 			inputTrimValues[5] = 4;
 			inputTrimValues[6] = 25;
 
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 				inputFxControls[i] = new FxControlValues();
 
 
-			outputFaders = new int[4];
-			outputMuteButtons = new int[4];
-			outputVuClipThresholds = new string[4];
-			outputUserNames = new string[4];
+			outputFaders = new int[MainForm.OUTPUT_COUNT];
+			outputMuteButtons = new int[MainForm.OUTPUT_COUNT];
+			outputVuClipThresholds = new string[MainForm.OUTPUT_COUNT];
+			outputUserNames = new string[MainForm.OUTPUT_COUNT];
 			outputStereoButtons = new int[2];
-			outputFxControls = new FxControlValues[4];
+			outputFxControls = new FxControlValues[MainForm.OUTPUT_COUNT];
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MainForm.OUTPUT_COUNT; i++)
 				outputFxControls[i] = new FxControlValues();
 		}
 
@@ -115,7 +115,7 @@ namespace FenviVio
 					bFormatter.Serialize(stream, this);
 
 					parent.AmpStateFilename = dlg.FileName;
-					parent.Text = String.Format("{0} - {1}", "PLA DL210 Mixer", parent.GetFileNameFromPath(parent.AmpStateFilename));
+					parent.Text = String.Format("{0} - {1}", MainForm.APP_TITLEBAR_TEXT, parent.GetFileNameFromPath(parent.AmpStateFilename));
 				}
 				catch (Exception fe)
 				{
@@ -137,12 +137,12 @@ namespace FenviVio
 		/// </summary>
 		internal void Collect()
 		{
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
-				for (int j = 0; j < 4; j++)
+				for (int j = 0; j < MainForm.OUTPUT_COUNT; j++)
 					inputKnobs[i,j] = parent.inputKnobs[i,j].InternalValue;
 			}
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
 				input48vButtons[i] = parent.input48vButtons[i].InternalValue;
 				inputTypeButtons[i] = parent.inputTypeButtons[i].InternalValue;
@@ -158,7 +158,7 @@ namespace FenviVio
 			for (int i = 0; i < 3; i++)
 				inputStereoButtons[i] = parent.inputStereoButtons[i].InternalValue;
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MainForm.OUTPUT_COUNT; i++)
 			{
 				outputFaders[i] = parent.outputFaders[i].InternalValue;
 				outputVuClipThresholds[i] = parent.outputVuMeters[i].ClipThreshold;
@@ -167,7 +167,7 @@ namespace FenviVio
 			outputVuRedThreshold = parent.outputVuMeters[0].redThreshold;
 			outputVuPersistence = VuMeter.persistence;
 			outputVuUpdateRate = parent.outputVuMeters[0].UpdateRate;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MainForm.OUTPUT_COUNT; i++)
 			{
 				outputMuteButtons[i] = parent.outputMuteButtons[i].InternalValue;
 				outputUserNames[i] = parent.outputUserNames[i].Name;
@@ -186,19 +186,19 @@ namespace FenviVio
 			MixerControl.ForceValueChange = true;
 			MainForm.suppressOutgoingCommMessages--;
 
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
-				for (int j = 0; j < 4; j++)
+				for (int j = 0; j < MainForm.OUTPUT_COUNT; j++)
 					parent.inputKnobs[i,j].InternalValue = inputKnobs[i,j];
 			}
 
-			int[] savedTrimTypes = new int[7];
-			int[] savedTrimValues = new int[7];
+			int[] savedTrimTypes = new int[MainForm.INPUT_COUNT];
+			int[] savedTrimValues = new int[MainForm.INPUT_COUNT];
 
 			inputTrimTypes.CopyTo(savedTrimTypes, 0);
 			inputTrimValues.CopyTo(savedTrimValues, 0);
 
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
 				parent.input48vButtons[i].InternalValue = input48vButtons[i];
 				parent.inputTypeButtons[i].InternalValue = inputTypeButtons[i];
@@ -218,7 +218,7 @@ namespace FenviVio
 				parent.InputStereoButtonClicked(parent.inputStereoButtons[i], null);
 			}
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MainForm.OUTPUT_COUNT; i++)
 			{
 				parent.outputFaders[i].InternalValue = outputFaders[i];
 				parent.outputVuMeters[i].ClipThreshold = outputVuClipThresholds[i];
@@ -226,7 +226,7 @@ namespace FenviVio
 				parent.outputVuMeters[i].redThreshold = outputVuRedThreshold;
 			}
 			VuMeter.persistence = outputVuPersistence;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MainForm.OUTPUT_COUNT; i++)
 			{
 				parent.outputMuteButtons[i].InternalValue = outputMuteButtons[i];
 				parent.outputUserNames[i].Name = outputUserNames[i];
@@ -243,7 +243,7 @@ namespace FenviVio
 			foreach (PushButton pb in parent.inputTrimButtons)
 				parent.inputTrimEditor.LoadControlValues(pb, inputTrimValues, inputTrimTypes);
 
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < MainForm.INPUT_COUNT; i++)
 			{
 				parent.ampInterface.SetCommand((i+1).ToString("X"), "itype", inputTrimTypes[i]);
 				parent.ampInterface.SetCommand((i+1).ToString("X"), "igain", inputTrimValues[i]);

@@ -402,8 +402,8 @@ namespace FenviVio
             // coordinates.
             Rectangle clientClipRect = ClientToLogical(pe.ClipRectangle);
             // The two layers are drawn in order 0 then 1, so layer 1 paints over layer 0.
-            partition.Render(pe.Graphics, clientClipRect, 0);
-            partition.Render(pe.Graphics, clientClipRect, 1);
+            partition.Render(pe.Graphics, clientClipRect, (int)ePass.Background);
+            partition.Render(pe.Graphics, clientClipRect, (int)ePass.Overlay);
 
         }
 

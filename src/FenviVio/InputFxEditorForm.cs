@@ -284,8 +284,8 @@ namespace FenviVio {
             pe.Graphics.SmoothingMode = parent.appState.GraphicsQuality;
 
             Rectangle clRect = ClientToLogical(pe.ClipRectangle);
-            partition.Render(pe.Graphics, clRect, 0);
-            partition.Render(pe.Graphics, clRect, 1);
+            partition.Render(pe.Graphics, clRect, (int)ePass.Background);
+            partition.Render(pe.Graphics, clRect, (int)ePass.Overlay);
         }
 
         private void InputFxEditorForm_VisibleChanged(object sender, EventArgs e) {

@@ -306,7 +306,7 @@ namespace FenviVio
 
                                     if (rxMsg.values.Length == 7 || rxMsg.values.Length == 9)
                                     {
-                                        for (int i = 0; i < 7; i++)
+                                        for (int i = 0; i < INPUT_COUNT; i++)
                                         {
                                             if (rxMsg.values[i] > inVuValues[i])
                                                 inVuValues[i] = rxMsg.values[i];
@@ -317,7 +317,7 @@ namespace FenviVio
                                     {
                                         UInt32 mask = Convert.ToUInt32(rxMsg.values.Substring(7), 16);
                                         UInt32 bit = 0x1;
-                                        for (int i = 0; i < 7; i++)
+                                        for (int i = 0; i < INPUT_COUNT; i++)
                                         {
                                             if ((bit & mask) != 0)
                                                 inputVuMeters[i].Clipped = true;
@@ -350,7 +350,7 @@ namespace FenviVio
                                     {
                                         UInt32 mask = Convert.ToUInt32(rxMsg.values.Substring(6), 16);
                                         UInt32 bit = 0x1;
-                                        for (int i = 0; i < 4; i++)
+                                        for (int i = 0; i < OUTPUT_COUNT; i++)
                                         {
                                             if ((bit & mask) != 0)
                                                 outputVuMeters[i].Clipped = true;
@@ -1560,10 +1560,10 @@ namespace FenviVio
             Rectangle region = ClientToLogical(pe.ClipRectangle);
 
             foreach (CanvasPartition partition in partitionList)
-                partition.Render(pe.Graphics, region, 0);
+                partition.Render(pe.Graphics, region, (int)ePass.Background);
 
             foreach (CanvasPartition partition in partitionList)
-                partition.Render(pe.Graphics, region, 1);
+                partition.Render(pe.Graphics, region, (int)ePass.Overlay);
 
             gdiMutex.ReleaseMutex();
         }
@@ -1628,7 +1628,7 @@ namespace FenviVio
 
             ampLoopStatus = status;
 
-            if ((status & 0x10000000) == 0x10000000)
+            if ((status & AmpInterface.statusAmp1Shutdown) == AmpInterface.statusAmp1Shutdown)
                 loopAMsg += "Error";
             else
                 if ((ampLoopATestResult == (int)eLoopTestResult.IN_PROGRESS) || (ampLoopATestResult == (int)eLoopTestResult.RESET))
@@ -1640,15 +1640,15 @@ namespace FenviVio
                 if ((status & 0x0E000000) == 0x0E000000)
                 loopAMsg += "Warning";
             else
-                if ((status & 0x20000000) != 0x20000000)
+                if ((status & AmpInterface.statusAmp1Enabled) != AmpInterface.statusAmp1Enabled)
                 loopAMsg += "Power Save";
             else
-                if ((status & 0x01000000) != 0x01000000)
+                if ((status & AmpInterface.statusAmp1Ready) != AmpInterface.statusAmp1Ready)
                 loopAMsg += "Warning";
             else
                     loopAMsg += "OK";
 
-            if ((status & 0x00001000) == 0x00001000)
+            if ((status & AmpInterface.statusAmp2Shutdown) == AmpInterface.statusAmp2Shutdown)
                 loopBMsg += "Error";
             else
                 if ((ampLoopBTestResult == (int)eLoopTestResult.IN_PROGRESS) || (ampLoopBTestResult == (int)eLoopTestResult.RESET))
@@ -1660,10 +1660,10 @@ namespace FenviVio
                 if ((status & 0x00000E00) == 0x00000E00)
                 loopBMsg += "Warning";
             else
-                if ((status & 0x00002000) != 0x00002000)
+                if ((status & AmpInterface.statusAmp2Enabled) != AmpInterface.statusAmp2Enabled)
                 loopBMsg += "Power Save";
             else
-                if ((status & 0x00000100) != 0x00000100)
+                if ((status & AmpInterface.statusAmp2Ready) != AmpInterface.statusAmp2Ready)
                 loopBMsg += "Warning";
             else
                 loopBMsg += "OK";
@@ -1867,10 +1867,10 @@ namespace FenviVio
             InputFader.ButtonOffImage = inputFaderKnobOffBmp;
             InputFader.ButtonOnImage = inputFaderKnobOnBmp;
             InputFader.ReadoutFont = new Font("Arial", 20, FontStyle.Bold);
-            InputFader.IncrLinePen = new Pen(Color.FromArgb(PPI, PPI, PPI), 3);
+            InputFader.IncrLinePen = new Pen(Color.FromArgb(160, 160, 160), 3);
             InputFader.IncrLinePen.StartCap = LineCap.Round;
             InputFader.IncrLinePen.EndCap = LineCap.Round;
-            InputFader.TextBrush = new SolidBrush(Color.FromArgb(PPI, PPI, PPI));
+            InputFader.TextBrush = new SolidBrush(Color.FromArgb(160, 160, 160));
             InputFader.IncrLineFont = new Font("Arial", 12);
             inputFaders = new InputFader[inputCount];
             
@@ -1905,7 +1905,7 @@ private void BuildInputVuMeters(int inputCount)
             VuMeter.DarkRedBrush = new SolidBrush(Color.FromArgb(80, 0, 0));
             VuMeter.DarkYellowBrush = new SolidBrush(Color.FromArgb(128, 128, 0));
             VuMeter.DarkGreenBrush = new SolidBrush(Color.FromArgb(0, 64, 0));
-            InputVuMeter.TextBrush = new SolidBrush(Color.FromArgb(PPI, PPI, PPI));
+            InputVuMeter.TextBrush = new SolidBrush(Color.FromArgb(160, 160, 160));
             InputVuMeter.IncrLineFont = new Font("Arial", 12);
             inputVuMeters = new InputVuMeter[inputCount];
 
@@ -2358,7 +2358,7 @@ private void BuildInputVuMeters(int inputCount)
             }
 
             OutputPartition outputCol = new OutputPartition();
-            outputBgBrush = new SolidBrush(Color.FromArgb(PPI, 128, 80));
+            outputBgBrush = new SolidBrush(Color.FromArgb(160, 128, 80));
             outputCol.BgColor = outputBgBrush;
             int outputColumnWidth = outputFaderBmp.Width + 312 + 80;
             outputCol.Location = new Point(inputCount * (columnWidth - COLUMN_MARGIN), 0);
@@ -2756,7 +2756,7 @@ private void BuildInputVuMeters(int inputCount)
                         mainModeButtons[i].InternalValue = 0;
                 }
 
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < INPUT_COUNT; i++)
                     inputKnobs[i, 1].Visible = (sender.Index != 1);
 
                 outputFaders[1].Visible = (sender.Index != 1);
@@ -2994,8 +2994,8 @@ private void BuildInputVuMeters(int inputCount)
                 ampInterface.GetCommand("", "dntname");
                 ampInterface.GetCommand("", "dntdefaultname");
 
-                inputVuMeters[0].UpdateRate = 10;
-                outputVuMeters[0].UpdateRate = 10;
+                inputVuMeters[0].UpdateRate = VuMeter.DEFAULT_UPDATE_RATE;
+                outputVuMeters[0].UpdateRate = VuMeter.DEFAULT_UPDATE_RATE;
 
                 ampStatusTimer.Enabled = true;
 

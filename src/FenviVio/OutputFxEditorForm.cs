@@ -583,8 +583,8 @@ namespace FenviVio
             else
                 this.partition.AgcCustomPreset = false;
             // Pass 0 is rendered fully before pass 1.
-            this.partition.Render(pe.Graphics, clip, 0);
-            this.partition.Render(pe.Graphics, clip, 1);
+            this.partition.Render(pe.Graphics, clip, (int)ePass.Background);
+            this.partition.Render(pe.Graphics, clip, (int)ePass.Overlay);
         }
 
         private void pbMain_Resize(object sender, EventArgs e)
