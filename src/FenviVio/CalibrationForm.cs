@@ -197,7 +197,7 @@ namespace FenviVio
             calFrequencyKnob.XlateToDeviceValue = (int ival) =>
             {
                 return CalibrationForm.calFreq[ival / FREQ_KNOB_SCALING];
-            }; ;
+            };
             calFrequencyKnob.XlateFromDeviceValue = new MixerControl.dXlateFromDeviceValue(CalFreqFromDeviceValue);
             calFrequencyKnob.ValueChangeEvent += new MixerControl.dValueChange(parent.ControlValueChanged);
             calFrequencyKnob.DoubleClickEvent += new MixerControl.dDoubleClick(parent.LaunchValueEntryForm);

@@ -177,22 +177,22 @@ namespace FenviVio {
             partition.AddControl(eqFreqBaseKnob, 380, y);
             partition.AddControl(eqFreqMidKnob, 580, y);
             partition.AddControl(eqFreqTrebleKnob, 780, y);
-            y += (200);
+            y += 200;
             partition.AddControl(eqGainBaseKnob, 380, y);
             partition.AddControl(eqGainMidKnob, 580, y);
             partition.AddControl(eqGainTrebleKnob, 780, y);
-            y += (200);
+            y += 200;
             partition.CompressorSepY = y + 100;
-            y += (390);
-            int knobSpace = (185);
-            partition.AddControl(compThresholdKnob, (140) + 0 * knobSpace, y);
-            partition.AddControl(compRatioKnob, (140) + 1 * knobSpace, y);
-            partition.AddControl(compAttackKnob, (140) + 2 * knobSpace, y);
-            partition.AddControl(compReleaseKnob, (140) + 3 * knobSpace, y);
-            partition.AddControl(compMakeupKnob, (140) + 4 * knobSpace, y);
+            y += 390;
+            int knobSpace = 185;
+            partition.AddControl(compThresholdKnob, 140 + 0 * knobSpace, y);
+            partition.AddControl(compRatioKnob, 140 + 1 * knobSpace, y);
+            partition.AddControl(compAttackKnob, 140 + 2 * knobSpace, y);
+            partition.AddControl(compReleaseKnob, 140 + 3 * knobSpace, y);
+            partition.AddControl(compMakeupKnob, 140 + 4 * knobSpace, y);
             // other stuff
             partition.AddControl(inputFilterButton, 1160, 240);
-            partition.RightColumnX = (1000);
+            partition.RightColumnX = 1000;
             partition.CompKnobSpacing = knobSpace;
             // show the controls
             partition.Visible = true;

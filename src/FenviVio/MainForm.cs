@@ -1428,12 +1428,12 @@ namespace FenviVio
             else
              if (c >= 'a' && c <= 'f')
             {
-                ret = c - 'a' + 10; ;
+                ret = c - 'a' + 10;
             }
             else
              if (c >= 'A' && c <= 'F')
             {
-                ret = c - 'A' + 10; ;
+                ret = c - 'A' + 10;
             }
 
             return ret;
@@ -1896,9 +1896,9 @@ namespace FenviVio
                 inputFaders[i - 1].StereoBuddy = inputFaders[i];
                 inputFaders[i].StereoBuddy = inputFaders[i - 1];
             }
-}
+        }
 
-private void BuildInputVuMeters(int inputCount)
+        private void BuildInputVuMeters(int inputCount)
         {
             VuMeter.Parent = this;
             VuMeter.IncrLinesPen = InputFader.IncrLinePen;
@@ -2588,8 +2588,8 @@ private void BuildInputVuMeters(int inputCount)
             if (sender is StereoButton)
             {
                 var button = sender as StereoButton;
-                button.LeftFader.StereoLink = (button.InternalValue == 1) ? true : false;
-                button.RightFader.StereoLink = (button.InternalValue == 1) ? true : false;
+                button.LeftFader.StereoLink = button.InternalValue == 1;
+                button.RightFader.StereoLink = button.InternalValue == 1;
             }
             return;
         }
@@ -2681,8 +2681,8 @@ private void BuildInputVuMeters(int inputCount)
             if (sender is StereoButton)
             {
                 var button = sender as StereoButton;
-                button.TopFader.StereoLink = (button.InternalValue == 1) ? true : false;
-                button.BottomFader.StereoLink = (button.InternalValue == 1) ? true : false;
+                button.TopFader.StereoLink = button.InternalValue == 1;
+                button.BottomFader.StereoLink = button.InternalValue == 1;
             }
             return;
         }
@@ -3508,7 +3508,7 @@ private void BuildInputVuMeters(int inputCount)
                 if (controlBoundary.Left >= child.Width)
                 location.X = controlBoundary.Left - child.Width;
             else
-                location.X = RWey.Utilities.Extensions.Extensions.Center(controlBoundary).X - child.Width / 2;
+                location.X = controlBoundary.Center().X - child.Width / 2;
 
             if (controlBoundary.Top >= child.Height)
                 location.Y = controlBoundary.Top - child.Height;

@@ -104,12 +104,12 @@ namespace FenviVio
         private void LoadBitmapResources()
         {
             Assembly asm = this.GetType().Assembly;
-            this.presetCustomOnBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetCustomOn.bmp"));
-            this.presetCustomOffBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetCustomOff.bmp"));
-            this.presetMusicOnBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetMusicOn.bmp"));
-            this.presetMusicOffBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetMusicOff.bmp"));
-            this.presetVoiceOnBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetVoiceOn.bmp"));
-            this.presetVoiceOffBmp = new Bitmap(this.GetType().Assembly.GetManifestResourceStream("DORSALIN.Resources.PresetVoiceOff.bmp"));
+            this.presetCustomOnBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetCustomOn.bmp"));
+            this.presetCustomOffBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetCustomOff.bmp"));
+            this.presetMusicOnBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetMusicOn.bmp"));
+            this.presetMusicOffBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetMusicOff.bmp"));
+            this.presetVoiceOnBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetVoiceOn.bmp"));
+            this.presetVoiceOffBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.PresetVoiceOff.bmp"));
             this.fxHiPassOffBmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.FxInHpFilterOff.bmp"));
             this.fxHiPassFreq1Bmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.FxInOutHpFilter31.bmp"));
             this.fxHiPassFreq2Bmp = new Bitmap(asm.GetManifestResourceStream("DORSALIN.Resources.FxInOutHpFilter62.bmp"));
