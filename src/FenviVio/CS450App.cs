@@ -518,11 +518,11 @@ namespace FenviVio
 			SetRegistryValue("IP_Address", this.ipAddress, Microsoft.Win32.RegistryValueKind.String);
 			SetRegistryValue("NetworkPort", this.networkPort, Microsoft.Win32.RegistryValueKind.DWord);
 
-			Stream stream = new MemoryStream();
+			MemoryStream stream = new MemoryStream();
 			BinaryFormatter bFormatter = new BinaryFormatter();
 			bFormatter.Serialize(stream, viewStore);
 
-			byte[] data = ((MemoryStream)stream).ToArray();
+			byte[] data = stream.ToArray();
 			SetRegistryValue("View", data, Microsoft.Win32.RegistryValueKind.Binary);
 		}
 
@@ -537,10 +537,10 @@ namespace FenviVio
 			ipAddress = (string)GetRegistryValue("IP_Address", ipAddress, Microsoft.Win32.RegistryValueKind.String);
 			networkPort = (int)GetRegistryValue("NetworkPort", networkPort, Microsoft.Win32.RegistryValueKind.DWord);
 
-			Stream stream = new MemoryStream();
+			MemoryStream stream = new MemoryStream();
 			BinaryFormatter bFormatter = new BinaryFormatter();
 			bFormatter.Serialize(stream, viewStore);
-			byte[] defaultData = ((MemoryStream)stream).ToArray();
+			byte[] defaultData = stream.ToArray();
 			byte[] data = (byte[])GetRegistryValue("View", defaultData, Microsoft.Win32.RegistryValueKind.Binary);
 			stream = new MemoryStream(data);
 			bFormatter = new BinaryFormatter();
