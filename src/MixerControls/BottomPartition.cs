@@ -22,7 +22,7 @@ namespace MixerControls
       // Check if the invalid area intersects
       if ( !clipRect.IntersectsWith( boundary ) ) return;
 
-      if ( pass == 0 )
+      if ( pass == (int)ePass.Background )
       {
         gdi.FillRectangle( BgColor, boundary );
 
@@ -31,7 +31,7 @@ namespace MixerControls
           control.Render( gdi, clipRect );
         }
       }
-      if ( pass == 1 )
+      if ( pass == (int)ePass.Overlay )
       {
         Rectangle newArea;
         int boundSpacing;

@@ -43,14 +43,14 @@ namespace MixerControls
 
             // Pass 0 paints the background and child controls; pass 1 draws headings, dividers and
             // borders over them.
-            if (pass == 0)
+            if (pass == (int)ePass.Background)
                 {
                 gdi.FillRectangle(bgColor, r);
                 foreach (MixerControl mc in partitionControls)
                     { mc.Render(gdi, clipRect); }
                 }
 
-            if (pass == 1)
+            if (pass == (int)ePass.Overlay)
                 {
                 sectionPen.Color = Color.LightGray;
                 // Lines and border are drawn inside half the partition margin on each side.

@@ -46,7 +46,7 @@ namespace MixerControls
 
             Rectangle dispRect = boundary;
 
-            if (pass == 0)
+            if (pass == (int)ePass.Background)
             {
                 gdi.FillRectangle(bgColor, dispRect);
                 foreach (MixerControl m in partitionControls)
@@ -55,17 +55,17 @@ namespace MixerControls
                 }
             }
 
-            if (pass == 1)
+            if (pass == (int)ePass.Overlay)
             {
                 // draw a border around each partition so user can see separation
                 sectionPen.Color = Color.LightGray;
 
                 // Shrinking by half the margin on each side keeps the border inside the
                 // partition's own gap, clear of neighbouring partitions.
-                dispRect.Inflate(-(MixerControls.CanvasPartition.PartitionMargin / 2), -(MixerControls.CanvasPartition.PartitionMargin / 2));
+                dispRect.Inflate(-(PartitionMargin / 2), -(PartitionMargin / 2));
                 // This border is 5 wide whatever the shared border pen's width, and is drawn with a
                 // pen of its own so that the shared pen keeps its width.
-                using (Pen border = new Pen(MixerControls.CanvasPartition.BorderPen.Color, 5))
+                using (Pen border = new Pen(BorderPen.Color, 5))
                     gdi.DrawRectangle(border, dispRect);
             }            
         }

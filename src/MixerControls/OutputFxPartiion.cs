@@ -46,7 +46,7 @@ namespace MixerControls
                 return;
 
             Rectangle rc = boundary;
-            if (pass == 0)
+            if (pass == (int)ePass.Background)
             {
                 gdi.FillRectangle(bgColor, rc);
 
@@ -54,7 +54,7 @@ namespace MixerControls
                     ctrl.Render(gdi, clipRect);
             }
 
-            if (pass == 1)
+            if (pass == (int)ePass.Overlay)
             {
                 // The shared pen changes colour during pass 1, so it is reset here and every pass
                 // starts from the same colour.

@@ -18,7 +18,7 @@ namespace MixerControls
         {
             if (!boundary.IntersectsWith(clipRect))
                 return;
-            if (pass == 0)
+            if (pass == (int)ePass.Background)
             {
                 int xVu = 0, yVu = 0;
                 // The fill starts half a margin in from the left edge and keeps the top and full
@@ -51,26 +51,24 @@ namespace MixerControls
                 }
             }
 
+            if (pass == (int)ePass.Overlay)
             {
-                if (pass == 1)
+                Rectangle rc = boundary;
+                rc.Inflate(-(PartitionMargin / 2), -(PartitionMargin / 2));
+                // Adds half a margin back to the height after inflating, so the frame reaches
+                // further down than the top inset.
+                rc.Height += PartitionMargin / 2;
+
+                gdi.DrawRectangle(BorderPen, rc);
+
+                // Splits the area above the bottom knobs into four bands. For example,
+                // BottomKnobY 420 and margin 20 give spacing 102 and the first line at y 112.
+                int spacing = (BottomKnobY - PartitionMargin / 2) / 4;
+                int y = PartitionMargin + spacing - (PartitionMargin / 2);
+                for (int i = 0; i < 4; i++)
                 {
-                    Rectangle rc = boundary;
-                    rc.Inflate(-(PartitionMargin / 2), -(PartitionMargin / 2));
-                    // Adds half a margin back to the height after inflating, so the frame reaches
-                    // further down than the top inset.
-                    rc.Height += PartitionMargin / 2;
-
-                    gdi.DrawRectangle(BorderPen, rc);
-
-                    // Splits the area above the bottom knobs into four bands. For example,
-                    // BottomKnobY 420 and margin 20 give spacing 102 and the first line at y 112.
-                    int spacing = (BottomKnobY - PartitionMargin / 2) / 4;
-                    int y = PartitionMargin + spacing - (PartitionMargin / 2);
-                    for (int i = 0; i < 4; i++)
-                    {
-                        gdi.DrawLine(BorderPen, rc.Left, y, rc.Right, y);
-                        y += spacing;
-                    }
+                    gdi.DrawLine(BorderPen, rc.Left, y, rc.Right, y);
+                    y += spacing;
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace MixerControls
         {
             if (!boundary.IntersectsWith(clipRect))
                 return;
-            if (pass == 0)
+            if (pass == (int)ePass.Background)
             {
                 Rectangle rc = new Rectangle(boundary.Left + PartitionMargin / 2, boundary.Top, boundary.Width - PartitionMargin / 2, Boundary.Height);
                 gdi.FillRectangle(BgColor, rc);
@@ -27,25 +27,23 @@ namespace MixerControls
                 }
             }
 
+            if (pass == (int)ePass.Overlay)
             {
-                if (pass == 1)
+                Rectangle rc = boundary;
+                rc.Inflate(-PartitionMargin / 2, -PartitionMargin / 2);
+
+                gdi.DrawRectangle(BorderPen, rc);
+
+                int left = boundary.Left + PartitionMargin / 2;
+                int right = boundary.Right - PartitionMargin / 2;
+                // The first divider is one column below the top inset. For example, with
+                // ColumnCount 4 the lines fall after columns 2 and 4.
+                int y = boundary.Y + PartitionMargin / 2 + ColumnWidth;
+                for (int i = 1; i <= ColumnCount; i++)
                 {
-                    Rectangle rc = boundary;
-                    rc.Inflate(-PartitionMargin / 2, -PartitionMargin / 2);
-
-                    gdi.DrawRectangle(BorderPen, rc);
-
-                    int left = boundary.Left + PartitionMargin / 2;
-                    int right = boundary.Right - PartitionMargin / 2;
-                    // The first divider is one column below the top inset. For example, with
-                    // ColumnCount 4 the lines fall after columns 2 and 4.
-                    int y = boundary.Y + PartitionMargin / 2 + ColumnWidth;
-                    for (int i = 1; i <= ColumnCount; i++)
-                    {
-                        if (i % 2 == 0)
-                            gdi.DrawLine(BorderPen, left, y, right, y);
-                        y += ColumnWidth;
-                    }
+                    if (i % 2 == 0)
+                        gdi.DrawLine(BorderPen, left, y, right, y);
+                    y += ColumnWidth;
                 }
             }
         }
