@@ -58,7 +58,7 @@ namespace MixerControls
                 gdi.DrawString("Loop", sectionTitleFont, Brushes.DarkBlue, 75, 40);
                 gdi.DrawString("Calibration Control", sectionTitleFont, Brushes.DarkBlue, 300, 40);
                 // Centred by eye: a 1200-wide area puts the text at x = 600 - 200 = 400.
-                gdi.DrawString("Average Current", sectionTitleFont, Brushes.DarkBlue, (float)((r.Right - r.Left) / 2 - 200), (float)(CurrentSepY + 30));
+                gdi.DrawString("Average Current", sectionTitleFont, Brushes.DarkBlue, (r.Right - r.Left) / 2 - 200, CurrentSepY + 30);
                 gdi.DrawLine(sectionPen, r.Left, 110, r.Right, 110);
                 gdi.DrawLine(sectionPen, r.Left, CurrentSepY + 110, r.Right, CurrentSepY + 110);
 

@@ -166,7 +166,7 @@ namespace MixerControls {
 
     Point location = Point.Empty;
     protected Rectangle boundary = Rectangle.Empty;
-    byte visEnab = (int)eVisEnab.eVE_Visible_Enabled;
+    byte visEnab = (byte)eVisEnab.eVE_Visible_Enabled;
 
     [Browsable(false)]
     internal Point Location {
@@ -191,16 +191,16 @@ namespace MixerControls {
       get { return visEnab == (byte)eVisEnab.eVE_Visible_Enabled; }
       set {
         if (value) visEnab |= (byte)eVisEnab.eVE_Enabled;
-        else visEnab &= unchecked((byte)~(byte)eVisEnab.eVE_Enabled);
+        else visEnab &= unchecked((byte)~eVisEnab.eVE_Enabled);
       }
     }
 
     [Browsable(false)]
     internal bool Visible {
-      get { return ((byte)visEnab & (byte)eVisEnab.eVE_Visible) == (int)eVisEnab.eVE_Visible; }
+      get { return (visEnab & (byte)eVisEnab.eVE_Visible) == (byte)eVisEnab.eVE_Visible; }
       set {
         if (value) visEnab |= (byte)eVisEnab.eVE_Visible;
-        else visEnab &= unchecked((byte)~(byte)eVisEnab.eVE_Visible);
+        else visEnab &= unchecked((byte)~eVisEnab.eVE_Visible);
         PrepRenderingFactors(); RenderRequest();
       }
     }
@@ -328,7 +328,7 @@ namespace MixerControls {
     }
 
     public virtual bool Contains(Point p) {
-      return visEnab == (int)eVisEnab.eVE_Visible_Enabled && boundary.Contains(p);
+      return visEnab == (byte)eVisEnab.eVE_Visible_Enabled && boundary.Contains(p);
     }
 
     #endregion

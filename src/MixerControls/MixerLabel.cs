@@ -25,12 +25,12 @@ namespace MixerControls
             // Draws the image stretched over the label's boundary, on top of the frame and under
             // the caption.
             if (imageList[0] != null)
-                gdi.DrawImage((Image)imageList[0], this.boundary);
+                gdi.DrawImage(imageList[0], this.boundary);
 
             strFormat.Alignment = StringAlignment.Center;
             strFormat.LineAlignment = StringAlignment.Center;
             // The caption is the control's Name, centred both ways inside the boundary.
-            gdi.DrawString(Name, TextFont, TextBrush, (RectangleF)boundary, strFormat);
+            gdi.DrawString(Name, TextFont, TextBrush, boundary, strFormat);
         }
     }
 }

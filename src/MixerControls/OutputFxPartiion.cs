@@ -74,7 +74,7 @@ namespace MixerControls
                     // blocks use the same test so they match.
                     if (LoopMode || OutputChannel == 2)
                     {
-                        gdi.DrawString("AGC", sectionTitleFont, Brushes.DarkBlue, 470f, (float)(AgcSepY + 40));
+                        gdi.DrawString("AGC", sectionTitleFont, Brushes.DarkBlue, 470f, AgcSepY + 40);
                         gdi.DrawLine(sectionPen, rc.Left, (AgcSepY + 150), RightColumnX, (AgcSepY + 150));
                     }
 
@@ -99,25 +99,25 @@ namespace MixerControls
 
                     if (LoopMode || OutputChannel == 2)
                     {
-                        gdi.DrawString("Level", eqLabelFont, Brushes.DarkGreen, 260f, (float)(AgcSepY + 190));
+                        gdi.DrawString("Level", eqLabelFont, Brushes.DarkGreen, 260f, AgcSepY + 190);
                         // Hold, Attack and Release knobs appear only with a custom AGC preset.
                         // Each label moves right by one AgcKnobSpacing per knob.
                         if (AgcCustomPreset)
                         {
-                            gdi.DrawString("Hold", eqLabelFont, Brushes.DarkGreen, (float)(265 + AgcKnobSpacing), (float)(AgcSepY + 190));
-                            gdi.DrawString("Attack", eqLabelFont, Brushes.DarkGreen, (float)(250 + AgcKnobSpacing * 2), (float)(AgcSepY + 190));
-                            gdi.DrawString("Release", eqLabelFont, Brushes.DarkGreen, (float)(240 + AgcKnobSpacing * 3), (float)(AgcSepY + 190));
+                            gdi.DrawString("Hold", eqLabelFont, Brushes.DarkGreen, 265 + AgcKnobSpacing, AgcSepY + 190);
+                            gdi.DrawString("Attack", eqLabelFont, Brushes.DarkGreen, 250 + AgcKnobSpacing * 2, AgcSepY + 190);
+                            gdi.DrawString("Release", eqLabelFont, Brushes.DarkGreen, 240 + AgcKnobSpacing * 3, AgcSepY + 190);
                         }
-                        gdi.DrawString("Off", compLabelFont, Brushes.DarkGreen, 235f, (float)(AgcSepY + 395));
-                        gdi.DrawString("Max", compLabelFont, Brushes.DarkGreen, 335f, (float)(AgcSepY + 395));
+                        gdi.DrawString("Off", compLabelFont, Brushes.DarkGreen, 235f, AgcSepY + 395);
+                        gdi.DrawString("Max", compLabelFont, Brushes.DarkGreen, 335f, AgcSepY + 395);
                     }
 
                     // Reset the pen so the right-column lines are drawn in light gray, not the
                     // darker gray left from the equalizer grid.
                     sectionPen.Color = Color.LightGray;
                     gdi.DrawString("Filters", sectionTitleFont, Brushes.DarkBlue, 1105f, 40f);
-                    gdi.DrawString("Output", sectionTitleFont, Brushes.DarkBlue, 1095f, (float)(OutputSepY + 15));
-                    gdi.DrawString("Delay", sectionTitleFont, Brushes.DarkBlue, 1112f, (float)(OutputSepY + 75));
+                    gdi.DrawString("Output", sectionTitleFont, Brushes.DarkBlue, 1095f, OutputSepY + 15);
+                    gdi.DrawString("Delay", sectionTitleFont, Brushes.DarkBlue, 1112f, OutputSepY + 75);
 
                     gdi.DrawLine(sectionPen, RightColumnX, 120, rc.Right, 120);
                     gdi.DrawLine(sectionPen, RightColumnX, (OutputSepY + 150), rc.Right, (OutputSepY + 150));
