@@ -63,11 +63,11 @@ namespace MixerControls {
 			if (stereoLink && StereoBuddy != null && !MixerControl.ForceValueChange)
 				StereoBuddy.InternalValue = this.internalValue;
 
-			Point careLocation = boundary.Center();
+			Point center = boundary.Center();
 
 			// The slot spans 320 px, so the tick loop in Render draws nine marks 40 px apart.
-			slotTop = careLocation.Y - 130;
-			slotBottom = careLocation.Y + 190;
+			slotTop = center.Y - 130;
+			slotBottom = center.Y + 190;
 
 			double totalLength = slotBottom - slotTop;
 			// Ratio of value units per pixel, used by OnMouseMove; needs maxValue > minValue,
@@ -75,7 +75,7 @@ namespace MixerControls {
 			adjScaleFactor = (maxValue - minValue) / totalLength;
 			// minValue maps to the slot bottom and maxValue to the top; the fraction is taken as
 			// double so integer division does not truncate it to 0.
-			buttonPosition.Y = 1 + slotBottom - (int)(((double)(internalValue - minValue) / (double)(maxValue - minValue)) * totalLength + 0.5);
+			buttonPosition.Y = 1 + slotBottom - (int)((double)(internalValue - minValue) / (maxValue - minValue) * totalLength + 0.5);
 			// Centres the button image on the computed value line.
 			buttonPosition.Y -= ButtonOnImage.Height / 2;
 			buttonPosition.X = boundary.X + (int) PixelsPerInch / 16;

@@ -18,7 +18,7 @@ namespace MixerControls
         /// <summary>
         /// Static, so one rate is shared by every input meter.
         /// </summary>
-        static ushort updateRate = 10;        // input VU meter update rate in HZ
+        static ushort updateRate = DEFAULT_UPDATE_RATE;        // input VU meter update rate in HZ
 
         [Description("Sets the update rate for all input VU meters.  Valid range is 0 to 30 reports per second.")]
         public ushort UpdateRate
@@ -31,8 +31,8 @@ namespace MixerControls
             {
                 // Values above 30 are clamped to 30. The new rate is then sent to the amplifier on
                 // every write.
-                if (value > 30)
-                    value = 30;
+                if (value > MAX_UPDATE_RATE)
+                    value = MAX_UPDATE_RATE;
 
                 updateRate = value;
 
@@ -50,7 +50,6 @@ namespace MixerControls
 
             gdi.SmoothingMode = SmoothingMode.None;
 
-            Point p = boundary.Center();
             // The tick marks and scale labels use fixed y positions, not positions relative to the
             // boundary. They line up only while the meter sits at its laid-out height.
             gdi.DrawLine(IncrLinesPen, boundary.X + 68, 1568, boundary.X + 80, 1568);

@@ -14,7 +14,7 @@ namespace MixerControls
         /// Static, so one rate is shared by every output meter and a change on one instance affects
         /// them all.
         /// </summary>
-        static ushort updateRate = 10;        // output VU meter update rate in HZ
+        static ushort updateRate = DEFAULT_UPDATE_RATE;        // output VU meter update rate in HZ
 
         [Description("Sets the update rate for all output VU meters.  Valid range is 0 to 30 reports per second.")]
         public ushort UpdateRate
@@ -27,8 +27,8 @@ namespace MixerControls
             {
                 // Values above 30 are clamped to 30, not rejected. There is no lower check because
                 // ushort cannot go below 0.
-                if (value > 30)
-                    value = 30;
+                if (value > MAX_UPDATE_RATE)
+                    value = MAX_UPDATE_RATE;
 
                 updateRate = value;
 

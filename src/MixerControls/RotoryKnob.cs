@@ -154,7 +154,7 @@ namespace MixerControls
 
             // Maps the value linearly onto the swept arc. For example, with a range of 0 to 100
             // and the value at 50, the angle is minValueAngle plus half of the full sweep.
-            double angle = minValueAngle + ((double)internalValue - minValue) / ((double)maxValue - minValue) * (6.283185307179586 - minValueAngle + maxValueAngle);
+            double angle = minValueAngle + ((double)internalValue - minValue) / ((double)maxValue - minValue) * (2 * Math.PI - minValueAngle + maxValueAngle);
 
             // tick line for knob
 
