@@ -264,23 +264,23 @@ namespace MixerControls
 		{
 			// The dialog edits a shallow copy. Only the listed settings are copied back on OK, and
 			// the shared persistence, which the copy's setter writes, is put back on Cancel.
-			VuMeter testVM = (VuMeter)this.MemberwiseClone();
+			VuMeter meterCopy = (VuMeter)this.MemberwiseClone();
 			int persistenceBefore = persistence;
 			ControlPropertiesForm cpf = new ControlPropertiesForm();
 
 			cpf.Location = Parent.LocateChildWindow(cpf, this, Parent.pbMain);
 			cpf.Text = "VU Meter Settings";
 			cpf.Size = new Size(300, 350);
-			cpf.propertyGrid.SelectedObject = testVM;
+			cpf.propertyGrid.SelectedObject = meterCopy;
 
 			if (cpf.ShowDialog() == DialogResult.OK)
 			{
-				YellowThreshold = testVM.YellowThreshold;
-				RedThreshold = testVM.RedThreshold;
+				YellowThreshold = meterCopy.YellowThreshold;
+				RedThreshold = meterCopy.RedThreshold;
 				// Writes the shared static directly, which bypasses the Persistence clamp; the
 				// copy's value was already clamped.
-				persistence = testVM.Persistence;
-				clipThreshold = testVM.clipThreshold;
+				persistence = meterCopy.Persistence;
+				clipThreshold = meterCopy.clipThreshold;
 			}
 			else persistence = persistenceBefore;
 			cpf.Dispose();
